@@ -1,0 +1,7 @@
+namespace FenleTra.T4RDock.Activation
+{
+    public interface IMapper<TFrom, TTo>
+    {
+        TTo Map(TFrom from);
+    }
+}

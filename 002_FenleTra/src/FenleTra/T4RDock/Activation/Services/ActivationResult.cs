@@ -1,0 +1,8 @@
+namespace FenleTra.T4RDock.Activation.Services
+{
+    public enum ActivationResult
+    {
+        Failed,
+        Succeed
+    }
+}

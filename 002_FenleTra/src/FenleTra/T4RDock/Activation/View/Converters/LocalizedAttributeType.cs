@@ -1,0 +1,8 @@
+namespace FenleTra.T4RDock.Activation.View.Converters
+{
+    public enum LocalizedAttributeType
+    {
+        Current,
+        AcMsiAppInstaller
+    }
+}

@@ -1,0 +1,7 @@
+namespace Sp.Agent.Permutation205Cf
+{
+    internal static class Identifiers
+    {
+        public const string ShortCode = "205cf";
+    }
+}

@@ -1,0 +1,8 @@
+namespace FenleTra.T4RDock.LicenseManager.View
+{
+    public enum ModalContentWindowType
+    {
+        MessageBox,
+        AwaitForServer
+    }
+}

@@ -1,0 +1,12 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using TorteRel.T4RDock.Models;
+
+namespace FenleTra.T4RDock.Services.Installation
+{
+    public interface IAppDownloader
+    {
+        Task<List<AppModel>> DownloadMultipleProducts(List<ProductModel> pack, bool isAutoInstall);
+        Task<List<AppModel>> DownloadSingleProduct(ProductModel product, bool isAutoInstall);
+    }
+}

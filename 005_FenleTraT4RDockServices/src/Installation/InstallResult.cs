@@ -1,0 +1,4 @@
+namespace FenleTra.T4RDock.Services.Installation
+{
+    public enum InstallResult { Undefined, Completed, Failed, Canceled };    
+}

@@ -1,0 +1,6 @@
+namespace FenleTra.T4RDock.Mui
+{
+    public class MuiHack
+    {
+    }
+}
