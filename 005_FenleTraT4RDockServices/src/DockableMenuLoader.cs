@@ -1,7 +1,7 @@
 using Ac.AppApi.Controllers.Interfaces;
 using Ac.AppApi.Models.Menu;
-using TorteRel.T4RDock.Events;
-using TorteRel.T4RDock.Models;
+using FenleTra.T4RDock.Events;
+using FenleTra.T4RDock.Models;
 using Autodesk.Revit.UI;
 using System;
 

@@ -1,6 +1,6 @@
 using FenleTra.T4RDock.Services.Logger;
-using TorteRel.T4RDock.Models.Constants;
-using TorteRel.T4RDock.Themes;
+using FenleTra.T4RDock.Models.Constants;
+using FenleTra.T4RDock.Themes;
 using System;
 using System.Net;
 using System.Runtime.InteropServices;
@@ -46,7 +46,7 @@ namespace FenleTra.T4RDock.Services
                             try
                             {
                                 webClient.Proxy = null;
-                                var url = AppStoreSourceConstants.GetAppStoreSourceUrl();
+                                var url = FenleTra.MsiAppInstaller.Models.AppStoreSourceProvider.SourceUrl;
 
                                 using (var stream = webClient.OpenRead(url))
                                 {

@@ -1,5 +1,5 @@
 using FenleTra.T4RDock.Services.Logger;
-using TorteRel.Utilities;
+using FenleTra.Utilities;
 using System;
 using System.IO;
 

@@ -3,9 +3,9 @@ using Ac.Products;
 using FenleTra.T4RDock.Services.Installation;
 using FenleTra.T4RDock.Services.Logger;
 using FenleTra.T4RDock.Services.Utils;
-using TorteRel.T4RDock.Events;
-using TorteRel.T4RDock.Models;
-using TorteRel.T4RDock.Mui;
+using FenleTra.T4RDock.Events;
+using FenleTra.T4RDock.Models;
+using FenleTra.T4RDock.Mui;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -151,7 +151,7 @@ namespace FenleTra.T4RDock.Services
 
                         if (!string.IsNullOrWhiteSpace(revitCommercialType))
                         {
-                            AppCommercialType appCommercialType = AppCommercialType.Standard;
+                            AppCommercialType appCommercialType = AppCommercialType.Commercial;
 
                             if (Enum.TryParse<AppCommercialType>(revitCommercialType, out appCommercialType))
                             {

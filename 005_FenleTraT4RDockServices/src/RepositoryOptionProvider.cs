@@ -1,5 +1,5 @@
 using FenleTra.T4RDock.Services.WebServices;
-using TorteRel.T4RDock.Models;
+using FenleTra.T4RDock.Models;
 using System.Collections.Generic;
 using System.Net.Http;
 using System.Threading.Tasks;

@@ -734,7 +734,7 @@ namespace FenleTra.T4RDock.UI.ViewModels
 
                 ProductModel productFromStore = allApps.Find(x => x.Name == product.Name);
 
-                foreach (AppModel app in product.Features.Where(a => (a.IsAppActivated || a.AppCommerceType == AppCommercialType.Free) && a.AppInstallStatus == AppStoreStatus.UpdateAvailable))//activated apps aftter activation they still show update available on next compare
+                foreach (AppModel app in product.Features.Where(a => (a.IsAppActivated || a.AppCommerceType == AppCommercialType.Free) && a.AppInstallStatus == AppStoreStatus.InstalledOnPcNeedsUpdate))//activated apps aftter activation they still show update available on next compare
                 {
                     AppModel appFromStore = productFromStore.Features.Find(f => f.Guid == app.Guid);
                     app.VersionHash = appFromStore.VersionHash;
@@ -784,7 +784,7 @@ namespace FenleTra.T4RDock.UI.ViewModels
                     List<ProductModel> allApps = _appStoreRepo.GetAllProducts().ToList();
                     ProductModel productFromStore = allApps.Find(x => x.Name == product.Name || x.Guid == product.Guid);
 
-                    foreach (AppModel app in product.Features.Where(a => (a.IsAppActivated || a.AppCommerceType == AppCommercialType.Free) && a.AppInstallStatus == AppStoreStatus.UpdateAvailable))
+                    foreach (AppModel app in product.Features.Where(a => (a.IsAppActivated || a.AppCommerceType == AppCommercialType.Free) && a.AppInstallStatus == AppStoreStatus.InstalledOnPcNeedsUpdate))
                     {
                         AppModel appFromStore = productFromStore.Features.Find(f => f.Guid == app.Guid);
                         app.VersionHash = appFromStore.VersionHash;
@@ -792,7 +792,7 @@ namespace FenleTra.T4RDock.UI.ViewModels
 
                     SetAppActivationStatus(product);
 
-                    if (!product.Features.Where(a => (a.IsAppActivated || a.AppCommerceType == AppCommercialType.Free) && a.AppInstallStatus == AppStoreStatus.UpdateAvailable).All(p => downloadedApps.Any(a => a.Guid == p.Guid)))
+                    if (!product.Features.Where(a => (a.IsAppActivated || a.AppCommerceType == AppCommercialType.Free) && a.AppInstallStatus == AppStoreStatus.InstalledOnPcNeedsUpdate).All(p => downloadedApps.Any(a => a.Guid == p.Guid)))
                     {
                         List<AppModel> downloadSuccessFromProduct = await _appDownloader.DownloadSingleProduct(product);
 
@@ -819,7 +819,7 @@ namespace FenleTra.T4RDock.UI.ViewModels
                 }
             }
 
-            var appoToBeDownloaded = products.SelectMany(f => f.Features.Where(a => (a.IsAppActivated || a.AppCommerceType == AppCommercialType.Free) && a.AppInstallStatus == AppStoreStatus.UpdateAvailable)).GroupBy(x => x.Guid).Select(t => t.First()).ToList();
+            var appoToBeDownloaded = products.SelectMany(f => f.Features.Where(a => (a.IsAppActivated || a.AppCommerceType == AppCommercialType.Free) && a.AppInstallStatus == AppStoreStatus.InstalledOnPcNeedsUpdate)).GroupBy(x => x.Guid).Select(t => t.First()).ToList();
 
             if (downloadedApps.Count == appoToBeDownloaded.Count)
             {
@@ -914,7 +914,7 @@ namespace FenleTra.T4RDock.UI.ViewModels
 
                     #region remove deactivated network license products that are part of a product group
                     var deactivatedProductGroups = deactivatedProducts.Where(p =>
-                                p.Type == ProductType.Group &&
+                                p.Type == ProductType.ProductGroup &&
                                 deactivatedProducts.Where(a => a.ProductGroups.Any(g => g.Name == p.Name)).Any());
 
                     if (deactivatedProducts != null)
@@ -1243,7 +1243,7 @@ namespace FenleTra.T4RDock.UI.ViewModels
         {
             var product = obj.Product;
 
-            if (product.Type != ProductType.NetworkCore)
+            if (product.Type != ProductType.LicenseOnly)
             {
                 SetAppActivationStatus(product);
 

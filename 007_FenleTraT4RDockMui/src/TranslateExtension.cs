@@ -4,6 +4,7 @@ using System.Windows.Markup;
 
 using System.Windows;
 using Ac.Mui;
+using Localization = Ac.Mui.Localization;
 namespace FenleTra.T4RDock.Mui
 {
    public class TranslateExtension : MarkupExtension

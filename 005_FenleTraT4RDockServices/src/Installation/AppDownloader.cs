@@ -1,10 +1,10 @@
 using FenleTra.T4RDock.Services.Logger;
-using TorteRel.MsiAppInstaller;
-using TorteRel.T4RDock.Events;
-using TorteRel.T4RDock.Models;
-using TorteRel.T4RDock.Models.Constants;
-using TorteRel.T4RDock.Models.ExtensionMethods;
-using TorteRel.Utilities;
+using FenleTra.MsiAppInstaller;
+using FenleTra.T4RDock.Events;
+using FenleTra.T4RDock.Models;
+using FenleTra.T4RDock.Models.Constants;
+using FenleTra.T4RDock.Models.ExtensionMethods;
+using FenleTra.Utilities;
 using Newtonsoft.Json;
 using Prism.Events;
 using System;
@@ -14,7 +14,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
-using static TorteRel.MsiAppInstaller.AppInstallConstants;
+using static FenleTra.MsiAppInstaller.AppInstallConstants;
 
 namespace FenleTra.T4RDock.Services.Installation
 {
@@ -60,11 +60,11 @@ namespace FenleTra.T4RDock.Services.Installation
                     {
                         if (app != null && !downloadedSuccesfully.Any(x => x.Guid == app.Guid))
                         {
-                            if ((app.IsAppActivated || app.AppCommerceType == AppCommercialType.Legacy || app.AppCommerceType == AppCommercialType.Free) | isAutoInstall)
+                            if ((app.IsAppActivated || app.AppCommerceType == AppCommercialType.Commercial || app.AppCommerceType == AppCommercialType.Free) | isAutoInstall)
                             {
-                                if (app.AppInstallStatus != AppStoreStatus.Installed ||
-                                    (app.Guid == AppGuid.ValrizoForRevit && app.AppInstallStatus == AppStoreStatus.Installed && !ExternalToolExtension.IsValrizoT4RExternalInstalled()) ||
-                                    app.AppInstallStatus == AppStoreStatus.Out_of_date)
+                                if (app.AppInstallStatus != AppStoreStatus.InstalledOnPcLatest ||
+                                    (app.Guid == AppGuid.ValrizoForRevit && app.AppInstallStatus == AppStoreStatus.InstalledOnPcLatest && !ExternalToolExtension.IsValrizoT4RExternalInstalled()) ||
+                                    app.AppInstallStatus == AppStoreStatus.InstalledOnPcNeedsUpdate)
                                 {
                                     _appsForDownload.Add(app);
                                 }
@@ -133,7 +133,7 @@ namespace FenleTra.T4RDock.Services.Installation
                                 else
                                 {
                                     LoggerInternal.WriteLine($"Failed to download {app}");
-                                    _eventAggregator.GetEvent<ErrorOccuredEvent>().Publish(new ErrorOccuredEventArgs { Message = TorteRel.T4RDock.Mui.MuiHelper.TranslateText("messageCouldNotCompleteDownload", "Could not complete download.") });
+                                    _eventAggregator.GetEvent<ErrorOccuredEvent>().Publish(new ErrorOccuredEventArgs { Message = FenleTra.T4RDock.Mui.MuiHelper.TranslateText("messageCouldNotCompleteDownload", "Could not complete download.") });
                                     LoggerInternal.WriteLine("InfoId:63459efa-1241-473e-981c-d38c25cf9ef8\nAppDownloader: Download failure, not all apps downloaded");
 
                                     return null;
@@ -148,7 +148,7 @@ namespace FenleTra.T4RDock.Services.Installation
                     else
                     {
                         LoggerInternal.WriteLine("Failed to create temporary download folder - " + tempFolder);
-                        _eventAggregator.GetEvent<ErrorOccuredEvent>().Publish(new ErrorOccuredEventArgs { Message = TorteRel.T4RDock.Mui.MuiHelper.TranslateText("messageCouldNotCreateTemporaryFolder", "Could not create temporary folder for downloads") });
+                        _eventAggregator.GetEvent<ErrorOccuredEvent>().Publish(new ErrorOccuredEventArgs { Message = FenleTra.T4RDock.Mui.MuiHelper.TranslateText("messageCouldNotCreateTemporaryFolder", "Could not create temporary folder for downloads") });
                         return null;
                     }
                 }
@@ -171,7 +171,7 @@ namespace FenleTra.T4RDock.Services.Installation
             else
             {
                 LoggerInternal.WriteLine("No apps for download");
-                _eventAggregator.GetEvent<ErrorOccuredEvent>().Publish(new ErrorOccuredEventArgs { Message = TorteRel.T4RDock.Mui.MuiHelper.TranslateText("messageNoValidUrlForApps", "No valid url for apps was found") });
+                _eventAggregator.GetEvent<ErrorOccuredEvent>().Publish(new ErrorOccuredEventArgs { Message = FenleTra.T4RDock.Mui.MuiHelper.TranslateText("messageNoValidUrlForApps", "No valid url for apps was found") });
                 return null;
             }
             if (_appsForDownload.Count == downloadedSuccesfully.Count)
@@ -260,7 +260,7 @@ namespace FenleTra.T4RDock.Services.Installation
                 {
                     if (string.IsNullOrEmpty(product.IconLocation))
                     {
-                        var tempFolder = Path.Combine(GetRootFolderForInstall(TorteRel.MsiAppInstaller.Models.SettingsModel.InstallAppsInProgramData),
+                        var tempFolder = Path.Combine(GetRootFolderForInstall(FenleTra.MsiAppInstaller.Models.SettingsModel.InstallAppsInProgramData),
                         DockConstant.FolderDockTools,
                         DockConstant.CurrentRevitVersion,
                         PackIconFolder);
@@ -333,7 +333,7 @@ namespace FenleTra.T4RDock.Services.Installation
             // Operation cancelled by user
             if (e.Cancelled)
             {
-                _eventAggregator.GetEvent<ErrorOccuredEvent>().Publish(new ErrorOccuredEventArgs { Message = TorteRel.T4RDock.Mui.MuiHelper.TranslateText("messageOperationCancelledByUser", "Operation cancelled by user") });
+                _eventAggregator.GetEvent<ErrorOccuredEvent>().Publish(new ErrorOccuredEventArgs { Message = FenleTra.T4RDock.Mui.MuiHelper.TranslateText("messageOperationCancelledByUser", "Operation cancelled by user") });
             }
         }
 
@@ -345,7 +345,7 @@ namespace FenleTra.T4RDock.Services.Installation
                 var taksAbsoluteUri = (userState.Task.AsyncState as Uri).AbsoluteUri;
                 if (userState != null && userState.Task != null && userState.Task.AsyncState != null && _appsForDownload.Count > 0 && !string.IsNullOrEmpty(taksAbsoluteUri) && _appsForDownload.Find(x => x.InstallerUrl == taksAbsoluteUri) != null)
                 {
-                    _eventAggregator.GetEvent<DownloadProgressChangedEvent>().Publish(new TorteRel.T4RDock.Events.DownloadProgressChangedEventArgs
+                    _eventAggregator.GetEvent<DownloadProgressChangedEvent>().Publish(new FenleTra.T4RDock.Events.DownloadProgressChangedEventArgs
                     {
                         Value = e.ProgressPercentage,
                         ProductName = _downloadingProduct.Name

@@ -1,16 +1,16 @@
 using FenleTra.T4RDock.Services.Installation.GenericTools;
 using FenleTra.T4RDock.Services.Logger;
 using FenleTra.T4RDock.Services.Utils;
-using TorteRel.MsiAppInstaller;
-using TorteRel.MsiAppInstaller.Models;
-using TorteRel.MsiAppInstaller.Services;
-using TorteRel.T4RDock.Events;
-using TorteRel.T4RDock.Models;
-using TorteRel.T4RDock.Models.Constants;
-using TorteRel.T4RDock.Models.ExtensionMethods;
-using TorteRel.T4RDock.Models.Helper;
-using TorteRel.T4RDock.Mui;
-using TorteRel.Utilities;
+using FenleTra.MsiAppInstaller;
+using FenleTra.MsiAppInstaller.Models;
+using FenleTra.MsiAppInstaller.Services;
+using FenleTra.T4RDock.Events;
+using FenleTra.T4RDock.Models;
+using FenleTra.T4RDock.Models.Constants;
+using FenleTra.T4RDock.Models.ExtensionMethods;
+using FenleTra.T4RDock.Models.Helper;
+using FenleTra.T4RDock.Mui;
+using FenleTra.Utilities;
 using Prism.Events;
 using System;
 using System.Collections;
@@ -63,7 +63,7 @@ namespace FenleTra.T4RDock.Services.Installation
                             addOutsideDock.Add(feature);
                         }
                     }
-                    else if (feature.AppInstallStatus != AppStoreStatus.ALREADY_INSTALLED)
+                    else if (feature.AppInstallStatus != AppStoreStatus.InstalledOnPcLatest)
                     {
                         add.Add(feature);
                     }
@@ -100,7 +100,7 @@ namespace FenleTra.T4RDock.Services.Installation
             try
             {
                 var extractedApps = new List<AppModel>();
-                var installedCollection = product.Features.Where(f => f.AppInstallStatus == AppStoreStatus.ALREADY_INSTALLED).ToList();
+                var installedCollection = product.Features.Where(f => f.AppInstallStatus == AppStoreStatus.InstalledOnPcLatest).ToList();
                 foreach (var installedApp in installedCollection)
                 {
                     installedApp.CreateRevitToolbar = true;
@@ -161,7 +161,7 @@ namespace FenleTra.T4RDock.Services.Installation
 
             try
             {
-                apps = products.SelectMany(a => a.GetSingleApps(false).Where(p => p.AppInstallStatus != AppStoreStatus.ALREADY_INSTALLED)).ToList();
+                apps = products.SelectMany(a => a.GetSingleApps(false).Where(p => p.AppInstallStatus != AppStoreStatus.InstalledOnPcLatest)).ToList();
 
                 if (apps.Count != 0)
                 {
@@ -181,7 +181,7 @@ namespace FenleTra.T4RDock.Services.Installation
 
                 foreach (var product in products)
                 {
-                    foreach (var app in product.GetSingleApps(false).Where(f => f.AppInstallStatus == AppStoreStatus.ALREADY_INSTALLED).ToList())
+                    foreach (var app in product.GetSingleApps(false).Where(f => f.AppInstallStatus == AppStoreStatus.InstalledOnPcLatest).ToList())
                     {
                         app.CreateRevitToolbar = true;
                         RegisterInstalledApp(app, product);
@@ -238,7 +238,7 @@ namespace FenleTra.T4RDock.Services.Installation
             var apps = new List<AppModel>();
             try
             {
-                apps = product.GetSingleApps(false).Where(f => f.AppInstallStatus != AppStoreStatus.ALREADY_INSTALLED).ToList();
+                apps = product.GetSingleApps(false).Where(f => f.AppInstallStatus != AppStoreStatus.InstalledOnPcLatest).ToList();
 
                 LoggerInternal.WriteLine($"MessageId:5b4eebd48776496da67f8db9677bc57e\nappsTo Install names list:\n " +
                     $"{string.Join("\n", apps.Select(x => string.IsNullOrEmpty(x.Name) ? "name = null or empty" : x.Name))}");
@@ -355,7 +355,7 @@ namespace FenleTra.T4RDock.Services.Installation
 
             try
             {
-                apps = products.SelectMany(a => a.GetSingleApps(false).Where(p => p.AppInstallStatus == AppStoreStatus.INSTALLED_UPDATE_AVAILABLE)).GroupBy(x => x.Guid).Select(f => f.First()).ToList();
+                apps = products.SelectMany(a => a.GetSingleApps(false).Where(p => p.AppInstallStatus == AppStoreStatus.InstalledOnPcNeedsUpdate)).GroupBy(x => x.Guid).Select(f => f.First()).ToList();
 
                 if (apps.Count != 0)
                 {
@@ -540,7 +540,7 @@ namespace FenleTra.T4RDock.Services.Installation
             var revitTabName = new ReadAppFromDtx(_eventAggregator)?.ReadRibbonTabName(app.AssemblyLocation);
             app.RevitToolbarTabName = string.IsNullOrEmpty(revitTabName) ? app.RevitToolbarTabName : revitTabName;
 
-            if (product.Type == ProductType.COMPONENT)
+            if (product.Type == ProductType.ProductGroup)
             {
                 var productGruops = new List<string>();
                 var parentProductName = app.Name;
@@ -578,7 +578,7 @@ namespace FenleTra.T4RDock.Services.Installation
         {
             Process proc = new Process();
             proc.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
-            proc.StartInfo.FileName = PathLocator.GetInstallLocation().LocalPath + "TorteRel.MsiExtractor.exe";
+            proc.StartInfo.FileName = PathLocator.GetInstallLocation().LocalPath + "FenleTra.MsiExtractor.exe";
             foreach (AppModel app in apps)
             {
                 try

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using TorteRel.T4RDock.Models;
+using FenleTra.T4RDock.Models;
 
 namespace FenleTra.T4RDock.Services.Installation
 {

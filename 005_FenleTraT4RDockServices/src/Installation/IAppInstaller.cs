@@ -1,4 +1,4 @@
-using TorteRel.T4RDock.Models;
+using FenleTra.T4RDock.Models;
 using System.Collections.Generic;
 
 namespace FenleTra.T4RDock.Services.Installation

@@ -1,5 +1,5 @@
-using TorteRel.MsiAppInstaller;
-using TorteRel.T4RDock.Models.Constants;
+using FenleTra.MsiAppInstaller;
+using FenleTra.T4RDock.Models.Constants;
 
 namespace FenleTra.T4RDock.Services.Utils
 {

@@ -1,4 +1,4 @@
-using TorteRel.T4RDock.Models.Constants;
+using FenleTra.T4RDock.Models.Constants;
 
 namespace FenleTra.T4RDock.Services.Utils
 {

@@ -106,7 +106,7 @@ namespace FenleTra.T4RDock.Services.Utils
         public static RegistryKey GetInstalledToolsRegistryKey()
         {
             string errorMessage = "";
-            RegistryKey baseKey = GetBaseRegisterKey(TorteRel.MsiAppInstaller.Models.SettingsModel.GetRegistryHive());
+            RegistryKey baseKey = GetBaseRegisterKey(FenleTra.MsiAppInstaller.Models.SettingsModel.GetRegistryHive());
             if (baseKey != null)
             {
                 RegistryKey softwareRegistryKey = RegistryUtils.RetrieveCreateRegisterKey(

@@ -1,5 +1,5 @@
-using TorteRel.T4RDock.Models.Constants;
-using TorteRel.T4RDock.Themes;
+using FenleTra.T4RDock.Models.Constants;
+using FenleTra.T4RDock.Themes;
 using System;
 using System.Net.Http;
 using System.Text;

@@ -1,6 +1,6 @@
-using TorteRel.T4RDock.Models;
-using TorteRel.T4RDock.Models.Constants;
-using TorteRel.T4RDock.Themes;
+using FenleTra.T4RDock.Models;
+using FenleTra.T4RDock.Models.Constants;
+using FenleTra.T4RDock.Themes;
 using System;
 using System.Collections.Generic;
 using System.Linq;

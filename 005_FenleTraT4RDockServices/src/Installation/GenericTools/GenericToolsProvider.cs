@@ -1,4 +1,4 @@
-using TorteRel.T4RDock.Models;
+using FenleTra.T4RDock.Models;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,5 +1,5 @@
 using Ac.Dock.AppRemover.Model;
-using Ac.Dock.AppRemover.Utils;
+using FenleTra.T4RDock.Services.Utils;
 using FenleTra.MsiAppInstaller.Models;
 using Microsoft.Deployment.WindowsInstaller;
 using Microsoft.Win32;

@@ -12,7 +12,10 @@ namespace FenleTra.MsiAppInstaller.Models
     {
         public static bool UseDefaultProxy = true;
 
-        public static string SourceUrl = $"https://api.dock.example/public/vendors/" +
+        /// <summary>The vendor's web server; the setting T4RDOCK_SERVER_URL points the Dock at another one.</summary>
+        public static string ServerUrl = System.Environment.GetEnvironmentVariable("T4RDOCK_SERVER_URL") ?? "https://api.dock.example";
+
+        public static string SourceUrl = $"{ServerUrl}/public/vendors/" +
             $"{RegistyConstants.Vendor}/products?year={RegistyConstants.CurrentRevitVersion}";
 
         public AppStoreSource GetAppStoreSource()
@@ -62,10 +65,10 @@ namespace FenleTra.MsiAppInstaller.Models
                 {
                     var productModels = GetProductModels(productsFromSource);
                     var apps = GetAllApps(productModels);
-                    foreach (var product in productModels.Where(p => p.Type == ProductType.Tool))
+                    foreach (var product in productModels.Where(p => p.Type == ProductType.Product))
                     {
                         var productDescription = productsFromSource.Where(p => p.Guid == product.Guid).FirstOrDefault();
-                        if (product.Type == ProductType.Tool)
+                        if (product.Type == ProductType.Product)
                         {
                             if (productDescription.Features.Count > 0)
                             {
@@ -82,7 +85,7 @@ namespace FenleTra.MsiAppInstaller.Models
                         }
                     }
 
-                    foreach (var productGroup in productModels.Where(p => p.Type == ProductType.Group))
+                    foreach (var productGroup in productModels.Where(p => p.Type == ProductType.ProductGroup))
                     {
                         allproducts.RemoveAll(p => p.Guid == productGroup.Guid);
                         var gr = productsFromSource.Where(t => t.Guid == productGroup.Guid).FirstOrDefault();
@@ -161,7 +164,7 @@ namespace FenleTra.MsiAppInstaller.Models
             ProductModel productModel = new ProductModel();
             productModel.Guid = appModel.Guid;
             productModel.Name = appModel.Name;
-            productModel.Type = ProductType.Tool;
+            productModel.Type = ProductType.Product;
             productModel.Description = appModel.Description;
             productModel.Version = appModel.Version;
             productModel.IconUrl = appModel.IconUrl;

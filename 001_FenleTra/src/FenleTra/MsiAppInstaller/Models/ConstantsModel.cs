@@ -1,5 +1,5 @@
 using Ac.Dock.AppRemover.Model;
-using FenleTra.Utilities;
+using FenleTra.T4RDock.Services.Utils;
 using System;
 using System.IO;
 using System.Reflection;
@@ -23,8 +23,8 @@ namespace FenleTra.MsiAppInstaller.Models
             icProgramName = "Tools4BimDock";
             icManufacturerName = "Example Vendor";
             icSmartRevitDockGuid = new Guid("{3688F901-5DF7-4251-827B-47976FF5EF5A}");
-            icAssemblyPath = HelperClass.GetAssemblyPath();
-            icInstallFolder = HelperClass.GetInstallLocation();
+            icAssemblyPath = PathLocator.GetAssemblyPath();
+            icInstallFolder = PathLocator.GetInstallLocation();
 
             icDefaultUserConfig = new Uri(icInstallFolder, "Config\\DefaultUserConfig.xml");
             icUserConfig = new Uri(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\" + ManufacturerName + "\\" + icProgramName + "\\" + AppInstallConstants.CurrentRevitVersion + "\\UserConfig.xml");

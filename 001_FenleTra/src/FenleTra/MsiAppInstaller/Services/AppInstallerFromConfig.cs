@@ -280,7 +280,7 @@ namespace FenleTra.MsiAppInstaller.Services
 
                                                         if (app.Item1.IsFree)
                                                         {
-                                                            appModel.AppCommerceType = T4RDock.Models.AppCommercialType.Installed;
+                                                            appModel.AppCommerceType = T4RDock.Models.AppCommercialType.Free;
                                                         }
 
 
@@ -403,11 +403,11 @@ namespace FenleTra.MsiAppInstaller.Services
                                 List<T4RDock.Models.ProductModel> productGroups = null;
                                 if (!productToInstall.IsRootProduct)
                                 {
-                                    productGroups = products.Where(p => p.Type == T4RDock.Models.ProductType.T4RApps
+                                    productGroups = products.Where(p => p.Type == T4RDock.Models.ProductType.ProductGroup
                                     && p.Products.Any(f => f.Name == msiInstallKey)).ToList();
                                 }
 
-                                if (productToInstall.Type == T4RDock.Models.ProductType.App)
+                                if (productToInstall.Type == T4RDock.Models.ProductType.Product)
                                 {
                                     if (productToInstall != null)
                                     {
@@ -436,7 +436,7 @@ namespace FenleTra.MsiAppInstaller.Services
                                         }
                                     }
                                 }
-                                else if (productToInstall.Type == T4RDock.Models.ProductType.T4RApps)
+                                else if (productToInstall.Type == T4RDock.Models.ProductType.ProductGroup)
                                 {
                                     foreach (var prod in productToInstall.Products)
                                     {

@@ -1,6 +1,6 @@
 using Ac.Dock.AppRemover.Model;
 using Ac.Dock.AppRemover.Model.Install;
-using Ac.Dock.AppRemover.Utils;
+using FenleTra.T4RDock.Services.Utils;
 using FenleTra.Dock.Api.Interfaces;
 using FenleTra.Dock.Api.Model.Apps;
 using FenleTra.MsiAppInstaller.Models;

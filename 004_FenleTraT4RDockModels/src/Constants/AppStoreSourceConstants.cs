@@ -1,0 +1,11 @@
+using FenleTra.MsiAppInstaller.Models;
+
+namespace FenleTra.T4RDock.Models.Constants
+{
+    public static class AppStoreSourceConstants
+    {
+        public static string GetProductGuidMapUrl() => AppStoreSourceProvider.ServerUrl + "/public/product-guid-map";
+
+        public static string GetMaintenanceDatesUrl() => AppStoreSourceProvider.ServerUrl + "/public/maintenance-dates?";
+    }
+}

@@ -1,0 +1,21 @@
+using System.Collections.Generic;
+using System.Linq;
+
+namespace FenleTra.T4RDock.Models.ExtensionMethods
+{
+    public static class ProductModelExtensions
+    {
+        /// <summary>The apps of a product and of its sub-products; with distinct, each app once.</summary>
+        public static List<AppModel> GetSingleApps(this ProductModel product, bool distinct = true)
+        {
+            var apps = product.Features.Concat(product.Products.SelectMany(p => p.GetSingleApps(false)));
+            return (distinct ? apps.GroupBy(a => a.Guid).Select(g => g.First()) : apps).ToList();
+        }
+
+        /// <summary>The sub-products of a product that hold the app.</summary>
+        public static List<ProductModel> GetProductsByAppModel(this ProductModel product, AppModel app)
+        {
+            return product.Products.Where(p => p.GetSingleApps().Any(a => a.Guid == app.Guid)).ToList();
+        }
+    }
+}
