@@ -23,7 +23,7 @@ namespace FenleTra.T4RDock.Tests
         /// <summary>Registers a tool as the Dock does, after the Dock's installer wrote its settings.</summary>
         private static AppModel RegisterTool(string folder, string guid)
         {
-            OptionsController.WriteOptionsToRegister();
+            OptionsController.GetDockSettingsKey(true);
             TestTools.WriteTool(folder, "Smart Select", guid, Guid.NewGuid().ToString());
             var app = new AppModel { Guid = guid, Name = "Smart Select", Version = "21.2.3.0", Status = "Release2021", RevitVersion = DockConstant.CurrentRevitVersion, AppConfigLocation = folder, AssemblyName = "Tool.dll", IsVisibleInAppWindow = true };
             new RegistryController().RegisterApp(app, "Smart Tools", new List<string> { "T4R Apps", "T4R Free" });

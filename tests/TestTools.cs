@@ -51,6 +51,13 @@ namespace FenleTra.T4RDock.Tests
             return msiPath;
         }
 
+        /// <summary>Mono keeps the registry keys a process opened cached in it: drop them to see what another process wrote.</summary>
+        public static void ReloadRegistry()
+        {
+            foreach (var name in new[] { "key_to_handler", "dir_to_handler" })
+                ((System.Collections.Hashtable)Type.GetType("Microsoft.Win32.KeyHandler").GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
+        }
+
         public static string Run(string program, string arguments, string workingDirectory = null)
         {
             var info = new ProcessStartInfo(program, arguments) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = workingDirectory ?? "" };

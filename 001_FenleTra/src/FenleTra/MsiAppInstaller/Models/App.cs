@@ -11,7 +11,7 @@ namespace FenleTra.MsiAppInstaller.Models
         public string File { get; set; }
         public string Url { get; set; }
         public string FinalLocation { get; set; }
-        public bool IncludeInFavoriteToolsTab { get; set; } = true;
+        public bool IncludeInFavoriteToolsTab { get; set; }
         public bool IncludeInRibbonMenu { get; set; }
         public bool IsFree { get; set; }
         public string VersionHash { get; set; }

@@ -20,6 +20,7 @@ namespace FenleTra.MsiAppInstaller.Models
 				session?.Log("TOOlS4BIM DOCK : Reading tools for additional installation");
 				InstallToolsFromList(session, directory, installInProgramData);
 			}
+			SetVisibleInFavoritesAndRibbonMenu(session, directory);
 	    }
 
 		private void SetVisibleInFavoritesAndRibbonMenu(Session session, string directory) {

@@ -16,6 +16,8 @@ namespace FenleTra.MsiAppInstaller.Models
 				string configDir = Path.GetDirectoryName(configPathReadFrom);
 				if (!string.IsNullOrWhiteSpace(configDir)) {
 					session?.Log($"TOOlS4BIM DOCK : Configuration file directory : {configDir}");
+					DockConfiguration?.SetDockAppearanceAndBehaviourSettings(session);
+					DockConfiguration?.SetNetworkLicensePathAndRegister(session);
 					DockAppOptions?.ProceedDockAppOptions(session, configDir, installInProgramData);
 					if(DockAppOptions == null && DockConfiguration == null) {
 						session?.Log("ERROR TOOlS4BIM DOCK : Configuration file seems to be empty");

@@ -118,7 +118,7 @@ namespace FenleTra.MsiAppInstaller.Services
                         {
                             try
                             {
-                                var appKey = pathKeys.OpenSubKey(keyName);
+                                var appKey = pathKeys.OpenSubKey(keyName, true);
                                 var appName = RegistryUtils.RetrieveRegisterValue(appKey, "AppName");
                                 if (!String.IsNullOrWhiteSpace(appName))
                                 {

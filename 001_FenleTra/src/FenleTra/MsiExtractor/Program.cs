@@ -1,0 +1,29 @@
+using Microsoft.Deployment.WindowsInstaller;
+using Microsoft.Deployment.WindowsInstaller.Package;
+using System;
+
+namespace FenleTra.MsiExtractor
+{
+    /// <summary>Takes pairs of arguments, "package.msi" "target folder", and extracts each package's files into its folder.</summary>
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            var result = 0;
+            for (int i = 0; i + 1 < args.Length; i += 2)
+            {
+                try
+                {
+                    using (var package = new InstallPackage(args[i], DatabaseOpenMode.ReadOnly) { WorkingDirectory = args[i + 1] })
+                        package.ExtractFiles();
+                }
+                catch (Exception ex)
+                {
+                    Console.Error.WriteLine($"{args[i]}: {ex.Message}");
+                    result = 1;
+                }
+            }
+            return result;
+        }
+    }
+}
