@@ -12,6 +12,7 @@ using Xunit;
 namespace FenleTra.T4RDock.Tests
 {
     /// <summary>The installer's custom actions (I1 to I6), run through the msiexec stand-in as the installer runs them.</summary>
+    [Collection("Store")]
     public class InstallerTests
     {
         private static readonly string Bin = AppDomain.CurrentDomain.BaseDirectory;
@@ -99,6 +100,21 @@ namespace FenleTra.T4RDock.Tests
             Assert.Equal("True", AppKey(rebar).GetValue("IsVisibleInAppWindow"));
             Assert.True(Directory.Exists(ToolFolder("Rebar Tools", "1.1.0")));
             Assert.False(Directory.Exists(ToolFolder("TOOLS 4 BIM Dock", "3.0.0")));
+        }
+
+        [Fact]
+        public void I5_ProductsNamedInTheInstallerName_AreDownloadedAndInstalled()
+        {
+            var installer = Path.Combine(TestTools.NewFolder(), "T4BDock_Select Tools_Curtain Walls_2021.msi");
+
+            var output = RunCustomAction("InstallToolsFromInstallerName", $"\"ORIGINALDATABASE={installer}\"");
+
+            Assert.Contains("App downloaded successfully Smart Browser", output);
+            Assert.Equal("Select Tools", AppKey("a3000000-0000-4000-8000-000000000001").GetValue("ToolGroup"));
+            Assert.Equal("T4R Apps", AppKey("a3000000-0000-4000-8000-000000000002").GetValue("Groups"));
+            Assert.Equal("Curtain Walls", AppKey("a2000000-0000-4000-8000-000000000003").GetValue("ToolGroup"));
+            Assert.Null(AppKey("a3000000-0000-4000-8000-000000000003"));
+            Assert.True(File.Exists(Path.Combine(ToolFolder("Smart Select", "1.0.0"), "Tool", "Tool.dll")));
         }
 
         [Fact]

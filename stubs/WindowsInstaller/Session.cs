@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 namespace Microsoft.Deployment.WindowsInstaller
 {
@@ -68,7 +69,7 @@ namespace Microsoft.Deployment.WindowsInstaller
 
         public string GetString(int field) => _fields[field]?.ToString() ?? "";
 
-        public override string ToString() => string.Join(" | ", _fields, 1, _fields.Length - 1);
+        public override string ToString() => string.Join(" | ", _fields.Skip(1));
     }
 
     [AttributeUsage(AttributeTargets.Method)]
