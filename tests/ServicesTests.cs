@@ -13,6 +13,7 @@ using Prism.Events;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace FenleTra.T4RDock.Tests
@@ -139,6 +140,40 @@ namespace FenleTra.T4RDock.Tests
             var log = File.ReadAllText(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), DockConstant.FolderDockTools, DockConstant.CurrentRevitVersion, "LogT4BDock.txt"));
             Assert.Contains("line " + marker, log);
             Assert.Contains("EXCEPTION: System.InvalidOperationException: boom " + marker, log);
+        }
+
+        public class MenuCreator : Ac.AppApi.Controllers.Interfaces.IDocableMenuCreator
+        {
+            public Ac.AppApi.Models.Menu.DocableMenu CreateDocableAplicationMenus(Autodesk.Revit.UI.UIApplication uiApp) => new Ac.AppApi.Models.Menu.DocableMenu { Title = "Smart Select menu" };
+        }
+
+        [Fact]
+        public void S10_DockableMenu_IsCreatedByTheAppsOwnClass()
+        {
+            var loader = new DockableMenuLoader(new EventAggregator(), new Autodesk.Revit.UI.UIApplication());
+            var app = new AppModel { AssemblyLocation = typeof(MenuCreator).Assembly.Location, ClassName = typeof(MenuCreator).FullName };
+
+            var menu = loader.LoadMenus(app);
+            Assert.Equal("Smart Select menu", menu.Title);
+            Assert.Same(menu, app.Menu);
+            app.ClassName = "NoSuch.Class";
+            Assert.Null(loader.LoadMenus(app));
+        }
+
+        [Fact]
+        public void S11_RibbonLookups_FindPanelsAndNewOnes()
+        {
+            var tab = new Autodesk.Windows.RibbonTab { Id = "TOOLS 4 BIM" };
+            tab.Panels.Add(new Autodesk.Windows.RibbonPanel { Source = { Id = "CustomCtrl_%TOOLS 4 BIM%Select", Title = "Smart Select" } });
+            Autodesk.Windows.ComponentManager.Ribbon.Tabs.Add(tab);
+            var before = RevitRibbonUtils.CollectCurrentTabNamesAndPanelIds();
+            tab.Panels.Add(new Autodesk.Windows.RibbonPanel { Source = { Id = "Browser", Title = "Smart Browser" } });
+
+            var found = RevitRibbonUtils.Find("TOOLS 4 BIM;;;Other", "Select", "Smart Select").Single();
+            Assert.Same(tab, found.Item1);
+            Assert.Equal("Smart Select", found.Item2.Single().Source.Title);
+            Assert.Equal(new[] { "Browser" }, RevitRibbonUtils.CollectDifferenceTabNamesAndPanelIds(before)["TOOLS 4 BIM"]);
+            Autodesk.Windows.ComponentManager.Ribbon.Tabs.Remove(tab);
         }
 
         [Fact]

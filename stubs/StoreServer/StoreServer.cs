@@ -39,7 +39,7 @@ public class StoreServer : IDisposable
         return this;
     }
 
-    public void Dispose() => _listener.Close();
+    public void Dispose() => _listener.Stop();
 
     private void Serve()
     {

@@ -1,0 +1,177 @@
+using FenleTra.MsiAppInstaller.Models;
+using FenleTra.MsiAppInstaller.Services;
+using FenleTra.T4RDock.Events;
+using FenleTra.T4RDock.Models;
+using FenleTra.T4RDock.Models.Constants;
+using FenleTra.T4RDock.Models.ExtensionMethods;
+using FenleTra.T4RDock.Services;
+using FenleTra.T4RDock.Services.Installation;
+using FenleTra.T4RDock.Services.Utils;
+using FenleTra.T4RDock.Services.WebServices;
+using Microsoft.Win32;
+using Prism.Events;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace FenleTra.T4RDock.Tests
+{
+    /// <summary>The services' jobs against the store stand-in: S1, downloads, installs, updates and uninstalls, S5, S6, S7.</summary>
+    [Collection("Store")]
+    public class StoreServicesTests
+    {
+        private readonly StoreFixture _store;
+        private readonly EventAggregator _events = new EventAggregator();
+        private readonly List<string> _errors = new List<string>();
+
+        public StoreServicesTests(StoreFixture store)
+        {
+            _store = store;
+            _events.GetEvent<ErrorOccuredEvent>().Subscribe(e => _errors.Add(e.Message));
+        }
+
+        private static ProductModel Product(string name) => new AppStoreSourceProvider().GetAllProducts().Single(p => p.Name == name);
+
+        private static RegistryKey AppKey(string guid) => RegistryUtils.GetAppRegistryKey(RegistryHive.CurrentUser, DockConstant.CurrentRevitVersion, guid, false);
+
+        [Fact]
+        public void S1_Catalogue_BecomesProductModels()
+        {
+            var products = new AppStoreSourceProvider().GetAllProducts().ToList();
+
+            var group = products.Single(p => p.Name == "T4R Apps");
+            Assert.Equal(ProductType.ProductGroup, group.Type);
+            Assert.Equal(new[] { "Select Tools", "Sheet Tools" }, group.Products.Select(p => p.Name));
+            var select = group.Products[0];
+            Assert.Equal(new[] { "Smart Select", "Smart Browser" }, select.Features.Select(a => a.Name));
+            Assert.Equal(300, select.Size);
+            Assert.Equal(new DateTime(2026, 2, 20).ToShortDateString(), select.Date);
+            var walls = products.Single(p => p.Name == "Curtain Walls");
+            Assert.Equal("Curtain Walls", walls.Features.Single().Name);
+            Assert.Equal($"{_store.Server.Url}/files/walls.msi", walls.InstallerUrl);
+        }
+
+        [Fact]
+        public async Task Download_FreeProductWithIcon_AndNoCommercialOneWithoutLicence()
+        {
+            var select = Product("Select Tools");
+            var downloaded = await new AppDownloader(_events).DownloadSingleProduct(select, false);
+
+            Assert.Equal(new[] { "Smart Select", "Smart Browser" }, downloaded.Select(a => a.Name));
+            Assert.True(File.Exists(downloaded[1].AppInstallerLocation));
+            Assert.True(File.Exists(select.IconLocation));
+            Assert.Empty(await new AppDownloader(_events).DownloadMultipleProducts(new List<ProductModel> { Product("Sheet Tools") }, false));
+            Assert.Empty(_errors);
+        }
+
+        [Fact]
+        public async Task Download_MissingInstaller_PublishesItsError()
+        {
+            var walls = Product("Curtain Walls");
+            walls.Features[0].InstallerUrl = _store.Server.Url + "/files/missing.msi";
+
+            Assert.Empty(await new AppDownloader(_events).DownloadSingleProduct(walls, false));
+            Assert.Equal(new[] { "Could not complete download." }, _errors);
+        }
+
+        [Fact]
+        public async Task InstallProduct_ThenItsUpdate_ThenUninstall()
+        {
+            var installer = new AppInstaller(_events, new RegistryController());
+            var walls = Product("Curtain Walls");
+            await new AppDownloader(_events).DownloadSingleProduct(walls, false);
+            var installed = installer.InstallProduct(walls).Single();
+            Assert.EndsWith(Path.Combine("Curtain Walls", "1.0.0", "Tool"), (string)AppKey(installed.Guid).GetValue("AppConfiguration"));
+
+            _store.BuildInstaller("walls", "Curtain Walls", installed.Guid, "1.1.0");
+            walls = Product("Curtain Walls");
+            walls.Features[0].AppInstallStatus = AppStoreStatus.InstalledOnPcNeedsUpdate;
+            await new AppDownloader(_events).DownloadSingleProduct(walls, false);
+            var updated = installer.InstallProductUpdate(walls).Single();
+            Assert.Equal(updated.AppConfigLocation, AppKey(installed.Guid).GetValue("AppConfiguration"));
+            Assert.Contains(Path.Combine("Curtain Walls", "1.1.0"), updated.AppConfigLocation);
+
+            new UninstallService(Path.Combine(updated.AppConfigLocation, "InstallInfo.xml"), updated.InstallPathFinal).UninstallApp(null, false);
+            Assert.False(File.Exists(Path.Combine(updated.AppConfigLocation, "Tool.dll")));
+            Assert.Null(AppKey(installed.Guid));
+            _store.BuildInstaller("walls", "Curtain Walls", installed.Guid, "1.0.0");
+            Assert.Empty(_errors);
+        }
+
+        [Fact]
+        public async Task InstallMultipleProducts_AndTheirUpdates()
+        {
+            var installer = new AppInstaller(_events, new RegistryController());
+            var products = new List<ProductModel> { Product("Select Tools"), Product("Curtain Walls") };
+            await new AppDownloader(_events).DownloadMultipleProducts(products, false);
+
+            var installed = installer.InstallMultipleProducts(products);
+            Assert.Equal(new[] { "Smart Select", "Smart Browser", "Curtain Walls" }, installed.Select(a => a.Name));
+            Assert.Equal("Select Tools", AppKey(installed[1].Guid).GetValue("ToolGroup"));
+
+            products.ForEach(p => p.Features.ForEach(a => a.AppInstallStatus = AppStoreStatus.InstalledOnPcNeedsUpdate));
+            products[1].Features[0].AppInstallStatus = AppStoreStatus.InstalledOnPcLatest;
+            Assert.Equal(new[] { "Smart Select", "Smart Browser" }, installer.InstallMultipleProductUpdates(products).Select(a => a.Name));
+            Assert.Empty(_errors);
+        }
+
+        [Fact]
+        public void InstallProduct_ValrizoForRevit_IsInstalledByItsOwnInstaller()
+        {
+            var addin = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Autodesk", "Revit", "Addins", DockConstant.CurrentRevitVersion, "Valrizo.addin");
+            File.Delete(addin);
+            var source = TestTools.NewFolder();
+            TestTools.WriteTool(source, "Valrizo", AppGuid.ValrizoForRevit, Guid.NewGuid().ToString());
+            var msi = Path.Combine(source, "valrizo.msi");
+            TestTools.Run("wixl", $"-D Src=. -o \"{msi}\" \"{Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "valrizo.wxs")}\"", source);
+            var product = new ProductModel { Name = "Valrizo", Features = { new AppModel { Guid = AppGuid.ValrizoForRevit, Name = "Valrizo for Revit", AppInstallerLocation = msi } } };
+
+            Assert.False(ExternalToolExtension.IsValrizoT4RExternalInstalled());
+            new AppInstaller(_events, new RegistryController()).InstallProduct(product);
+
+            Assert.True(File.Exists(addin));
+            Assert.True(ExternalToolExtension.IsValrizoT4RExternalInstalled());
+            Assert.Equal("", AppKey(AppGuid.ValrizoForRevit).GetValue("AppConfiguration"));
+        }
+
+        [Fact]
+        public async Task S5_MaintenanceDatesAndProductGuidMap()
+        {
+            var dates = new LicenseMaintenanceDatesWebRequestService().GetMaintenanceDates(new List<string> { "SHEET-0001", "OTHER-0003" });
+            Assert.Equal("2027-06-30", dates.Single().ValidUntil);
+            Assert.Same(dates, RepositoryOptionProvider.MaintenanceDates);
+
+            await new LicenseMaintenanceDatesWebRequestService().CreateGuidMapModelsAsync();
+            Assert.Equal("b2000000-0000-4000-8000-000000000002", RepositoryOptionProvider.GetProductGuidMapList().Single().LicenseGuid);
+        }
+
+        [Fact]
+        public void S6_ConnectionCheck_WithTheServerUpAndDown()
+        {
+            InternetConnectionService.WasChecked = false;
+            Assert.True(InternetConnectionService.ServerConnectionAvailable());
+
+            _store.Server.Dispose();
+            InternetConnectionService.WasChecked = false;
+            Assert.False(InternetConnectionService.ServerConnectionAvailable());
+            _store.Server.Start();
+        }
+
+        [Fact]
+        public async Task S7_EmailPosts_AndTheServersAnswers()
+        {
+            var reader = new WebResponseReader();
+            var response = await new EmailService().SendEmail(_store.Server.Url + "/public/trial", "Email=user@example.com&Product=Sheet Tools");
+            Assert.Equal("Your request was received.", reader.ReadResponseMessage(await response.Content.ReadAsStringAsync()));
+            Assert.Contains("/public/trial Vendor=PELRELIA&Email=user@example.com&Product=Sheet Tools", _store.Server.Posts);
+
+            response = await new EmailService().SendEmail(_store.Server.Url + "/public/licenses/activate", "Key=AAAAA");
+            Assert.Equal("Licences are not issued by this server.", reader.ReadResponseMessage(await response.Content.ReadAsStringAsync()));
+            Assert.Equal("", reader.ReadResponseMessage("not json"));
+            Assert.Null(await new EmailService().SendEmail("http://127.0.0.1:9/public/email", "Email=x"));
+        }
+    }
+}
