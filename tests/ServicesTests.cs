@@ -1,5 +1,6 @@
 using Ac.Dock.AppRemover.Model;
 using FenleTra.MsiAppInstaller.Controllers;
+using FenleTra.MsiAppInstaller;
 using FenleTra.MsiAppInstaller.Services;
 using FenleTra.T4RDock.Models;
 using FenleTra.T4RDock.Models.Constants;

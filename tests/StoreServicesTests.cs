@@ -1,4 +1,5 @@
 using FenleTra.MsiAppInstaller.Models;
+using FenleTra.MsiAppInstaller;
 using FenleTra.MsiAppInstaller.Services;
 using FenleTra.T4RDock.Events;
 using FenleTra.T4RDock.Models;

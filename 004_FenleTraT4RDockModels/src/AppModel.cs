@@ -50,6 +50,7 @@ namespace FenleTra.T4RDock.Models
         public AppCommercialType AppCommerceType { get; set; }
         public AppStoreStatus AppInstallStatus { get; set; }
         public bool IsAppActivated { get; set; }
+        public LicenseType LicenseType { get; set; }
         public List<string> BelongsToProducts { get; set; } = new List<string>();
         public List<string> BelongsToProductGroups { get; set; } = new List<string>();
 

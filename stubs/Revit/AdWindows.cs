@@ -23,6 +23,7 @@ namespace Autodesk.Windows
     public class RibbonPanel
     {
         public RibbonPanelSource Source { get; set; } = new RibbonPanelSource();
+        public bool IsVisible { get; set; } = true;
     }
 
     public class RibbonPanelSource

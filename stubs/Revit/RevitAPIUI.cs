@@ -41,6 +41,29 @@ namespace Autodesk.Revit.UI
         }
 
         public List<RibbonPanel> GetRibbonPanels(string tabName) => Tabs[tabName];
+
+        public Dictionary<string, IDockablePaneProvider> DockablePanes { get; } = new Dictionary<string, IDockablePaneProvider>();
+
+        public void RegisterDockablePane(DockablePaneId id, string title, IDockablePaneProvider provider) => DockablePanes[title] = provider;
+    }
+
+    public class DockablePaneId
+    {
+        public DockablePaneId(System.Guid guid) { Guid = guid; }
+
+        public System.Guid Guid { get; }
+    }
+
+    public interface IDockablePaneProvider
+    {
+        void SetupDockablePane(DockablePaneProviderData data);
+    }
+
+    /// <summary>What a dockable pane shows: a WPF element, which Mono does not run.</summary>
+    public class DockablePaneProviderData
+    {
+        public System.Windows.FrameworkElement FrameworkElement { get; set; }
+        public bool VisibleByDefault { get; set; }
     }
 
     public class UIApplication

@@ -1,6 +1,6 @@
 // Stand-in for Revit, the host program of the add-ins (a CAD system, not rebuilt). It reads .addin manifests, starts
 // their external applications, prints the ribbon they built, runs a ribbon command by its text with an open document,
-// and shuts the applications down, printing what happens:
+// and shuts the applications down, printing what happens (dockable panes are registered, not shown: they are WPF):
 //   mono RevitHost.exe manifest.addin [manifest.addin ...] [--document Title] [--run "Button text" ...]
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
@@ -29,6 +29,8 @@ public static class Program
             }
         }
         PrintRibbon(application);
+        foreach (var pane in application.DockablePanes)
+            Console.WriteLine($"dockable pane '{pane.Key}' registered by {pane.Value.GetType().FullName}");
 
         for (int i = 0; i < args.Length - 1; i++)
         {

@@ -1,6 +1,7 @@
 // Stand-in for the vendor's web services, on 127.0.0.1, serving a catalogue folder:
 //   GET  /public/vendors/{vendor}/products      products.json (the store catalogue)
 //   GET  /public/product-guid-map               product-guid-map.json
+//   GET  /public/news                           news.json (the news feed)
 //   GET  /public/maintenance-dates?codes[]=...  the entries of maintenance-dates.json whose Code was asked for
 //   GET  /files/{name}                          files/{name} (installers, icons)
 //   POST anything                               e-mail, trial and registration posts: kept in Posts, answered {"success":1,...}
@@ -69,6 +70,8 @@ public class StoreServer : IDisposable
             WriteJson(response, "products.json");
         else if (path == "/public/product-guid-map")
             WriteJson(response, "product-guid-map.json");
+        else if (path == "/public/news")
+            WriteJson(response, "news.json");
         else if (path == "/public/maintenance-dates")
         {
             var codes = request.QueryString.GetValues("codes[]") ?? new string[0];

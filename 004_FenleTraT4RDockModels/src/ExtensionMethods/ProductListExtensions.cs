@@ -14,6 +14,18 @@ namespace FenleTra.T4RDock.Models.ExtensionMethods
                 : p.GetSingleApps().Any(a => names.Contains(a.AppShortNameInternal))).ToList();
         }
 
+        public static List<AppModel> GetSingleApps(this IEnumerable<ProductModel> products, bool distinct = true)
+        {
+            var apps = products.SelectMany(p => p.GetSingleApps(false));
+            return (distinct ? apps.GroupBy(a => a.Guid).Select(g => g.First()) : apps).ToList();
+        }
+
+        public static List<AppModel> GetAppsByAppShortNames(this IEnumerable<ProductModel> products, IEnumerable<string> appShortNames)
+        {
+            var names = new HashSet<string>(appShortNames.Where(n => n != null).Select(n => n.ToLower()));
+            return products.GetSingleApps().Where(a => names.Contains(a.AppShortNameInternal)).ToList();
+        }
+
         public static void RemoveDuplicateProducts(this List<ProductModel> products)
         {
             var seen = new HashSet<string>();

@@ -12,6 +12,21 @@ namespace FenleTra.T4RDock.Models.ExtensionMethods
             return (distinct ? apps.GroupBy(a => a.Guid).Select(g => g.First()) : apps).ToList();
         }
 
+        public static bool IsInstalled(this AppModel app)
+        {
+            return app.AppInstallStatus == AppStoreStatus.InstalledOnPcLatest || app.AppInstallStatus == AppStoreStatus.InstalledOnPcNeedsUpdate;
+        }
+
+        public static bool IsInstalled(this ProductModel product) => product.GetSingleApps().Any(a => a.IsInstalled());
+
+        public static bool NeedsUpdate(this ProductModel product) => product.GetSingleApps().Any(a => a.AppInstallStatus == AppStoreStatus.InstalledOnPcNeedsUpdate);
+
+        public static bool IsFree(this ProductModel product) => product.ProductCommerceType == AppCommercialType.Free;
+
+        public static bool IsAnyActivated(this ProductModel product) => product.GetSingleApps().Any(a => a.IsAppActivated);
+
+        public static bool IsNetworkLicense(this ProductModel product) => product.GetSingleApps().Any(a => a.LicenseType == LicenseType.NetworkLicense);
+
         /// <summary>The sub-products of a product that hold the app.</summary>
         public static List<ProductModel> GetProductsByAppModel(this ProductModel product, AppModel app)
         {

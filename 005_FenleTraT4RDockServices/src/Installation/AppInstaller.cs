@@ -348,7 +348,7 @@ namespace FenleTra.T4RDock.Services.Installation
         /// </summary>
         /// <param name="products">the list of products</param>
         /// <returns>a list of all the successfully extracted apps</returns>
-        public List<AppModel> InstallMultipleProductUpdates(List<ProductModel> products)
+        public List<AppModel> InstallMultipleProductUpdates(IEnumerable<ProductModel> products)
         {
             var apps = new List<AppModel>();
             var appsEx = new List<AppModel>();

@@ -6,7 +6,7 @@ namespace FenleTra.T4RDock.Services.Installation
 {
     public interface IAppDownloader
     {
-        Task<List<AppModel>> DownloadMultipleProducts(List<ProductModel> pack, bool isAutoInstall);
-        Task<List<AppModel>> DownloadSingleProduct(ProductModel product, bool isAutoInstall);
+        Task<List<AppModel>> DownloadMultipleProducts(List<ProductModel> pack, bool isAutoInstall = false);
+        Task<List<AppModel>> DownloadSingleProduct(ProductModel product, bool isAutoInstall = false);
     }
 }

@@ -8,6 +8,6 @@ namespace FenleTra.T4RDock.Services.Installation
         List<AppModel> InstallProduct(ProductModel pack);
         List<AppModel> InstallMultipleProducts(IEnumerable<ProductModel> products);
         List<AppModel> InstallProductUpdate(ProductModel pack);
-        List<AppModel> InstallMultipleProductUpdates(List<ProductModel> products);
+        List<AppModel> InstallMultipleProductUpdates(IEnumerable<ProductModel> products);
     }
 }

@@ -1,6 +1,7 @@
 using FenleTra.MsiAppInstaller;
 using FenleTra.MsiAppInstaller.Models;
 using FenleTra.T4RDock.Data.Interfaces;
+using FenleTra.T4RDock.Data.Repositories.Interfaces;
 using FenleTra.T4RDock.Models;
 using FenleTra.T4RDock.Services.Utils;
 using Prism.Events;
@@ -12,7 +13,7 @@ using System.Linq;
 namespace FenleTra.T4RDock.Data.Repositories
 {
     /// <summary>The installed apps, as RegistryController registered them, in their products and product groups.</summary>
-    public class InstalledAppRepository : IAppRepository
+    public class InstalledAppRepository : IInstalledAppRepository
     {
         private readonly IEventAggregator _eventAggregator;
 

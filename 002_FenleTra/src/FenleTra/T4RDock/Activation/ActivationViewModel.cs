@@ -108,7 +108,10 @@ namespace FenleTra.T4RDock.Activation
         {
             var licensed = new HashSet<string>(_agent.StoredLicenses.SelectMany(l => l.Features).Select(f => f.ToLower()));
             foreach (var app in product.GetSingleApps(false))
-                app.IsAppActivated = app.AppCommerceType == AppCommercialType.Free || licensed.Contains(app.AppShortNameInternal ?? "");
+            {
+                app.LicenseType = licensed.Contains(app.AppShortNameInternal ?? "") ? LicenseType.StandaloneLicense : LicenseType.NoLicense;
+                app.IsAppActivated = app.AppCommerceType == AppCommercialType.Free || app.LicenseType != LicenseType.NoLicense;
+            }
         }
 
         /// <summary>Activates the key typed in; returns the short names of the apps it licenses.</summary>

@@ -1,15 +1,18 @@
 using FenleTra.Dock.Api.Model.Apps;
 using FenleTra.MsiAppInstaller.Models;
+using FenleTra.MsiAppInstaller.Services;
 using FenleTra.T4RDock.Models;
 using FenleTra.T4RDock.Services.Utils;
 using Microsoft.Win32;
 using System.Collections.Generic;
 
-namespace FenleTra.MsiAppInstaller.Services
+namespace FenleTra.MsiAppInstaller
 {
     /// <summary>Registers an installed app, with the product and product groups it belongs to.</summary>
     public class RegistryController : RegisterAppToRegistryController
     {
+        private const string UninstallOnNextStart = "UninstallOnNextStart";
+
         public void RegisterApp(AppModel app, string productName, List<string> productGroups)
         {
             RegisterApp(new AppDescription
@@ -31,6 +34,18 @@ namespace FenleTra.MsiAppInstaller.Services
                 HelpUrl = app.HelpUrl,
                 Description = app.Description
             });
+        }
+
+        /// <summary>Marks an installed app to be uninstalled at the next start, when Revit no longer holds its files.</summary>
+        public void SetAppForUninstall(AppModel app, ProductModel product)
+        {
+            RegistryUtils.CreateUpdateValueKey(GetAppRegistryKey(app), UninstallOnNextStart, true.ToString());
+        }
+
+        /// <summary>Whether the app was marked to be uninstalled now.</summary>
+        public bool UninstallApp(AppModel app)
+        {
+            return RegistryUtils.RetrieveRegisterValue(GetAppRegistryKey(app), UninstallOnNextStart) == true.ToString();
         }
 
         public RegistryKey GetAppRegistryKey(AppModel app)

@@ -1,0 +1,6 @@
+using Prism.Events;
+
+namespace FenleTra.T4RDock.Events
+{
+    public class UninstallMultipleProductsEvent : PubSubEvent<UninstallMultipleProductsEventArgs> { }
+}

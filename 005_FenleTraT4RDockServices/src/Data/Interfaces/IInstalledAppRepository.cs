@@ -1,0 +1,8 @@
+using FenleTra.T4RDock.Data.Interfaces;
+
+namespace FenleTra.T4RDock.Data.Repositories.Interfaces
+{
+    public interface IInstalledAppRepository : IAppRepository
+    {
+    }
+}

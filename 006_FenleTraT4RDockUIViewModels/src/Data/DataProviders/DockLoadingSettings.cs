@@ -1,0 +1,11 @@
+namespace FenleTra.T4RDock.Data.DataProviders
+{
+    /// <summary>What the Dock remembers between starts.</summary>
+    public class DockLoadingSettings
+    {
+        public bool DockOpenFirstTime { get; set; } = true;
+        public bool SmartBrowserFreeOpenFirstTime { get; set; } = true;
+        public bool SmartSelectFreeOpenFirstTime { get; set; } = true;
+        public bool CutOpeningFreeOpenFirstTime { get; set; } = true;
+    }
+}

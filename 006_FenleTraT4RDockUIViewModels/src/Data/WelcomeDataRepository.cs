@@ -1,0 +1,7 @@
+namespace FenleTra.T4RDock.Data.Repositories
+{
+    /// <summary>The welcome pages' content.</summary>
+    public class WelcomeDataRepository
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace FenleTra.T4RDock.Repositories
+{
+    public interface IRepository<T>
+    {
+        T Load();
+
+        void Save(T value);
+    }
+}

@@ -1,0 +1,50 @@
+using FenleTra.T4RDock.Events;
+using FenleTra.T4RDock.UI.ViewModels;
+using Prism.Events;
+using System.Threading.Tasks;
+
+namespace FenleTra.T4RDock.UI.Utils
+{
+    /// <summary>Makes the modal contents the Dock shows.</summary>
+    public static class ModalContentUtilities
+    {
+        private static IEventAggregator _eventAggregator;
+
+        public static void Init(IEventAggregator eventAggregator)
+        {
+            _eventAggregator = eventAggregator;
+        }
+
+        private static ModalContentViewModel Create(ModalContentType type, string message = null) =>
+            new ModalContentViewModel(_eventAggregator) { ContentType = type, Message = message };
+
+        public static ModalContentViewModel ShowMessage(string message) => Create(ModalContentType.Message, message);
+
+        public static ModalContentViewModel ShowYesNoMessage(string message) => Create(ModalContentType.YesNo, message);
+
+        public static ModalContentViewModel ShowDeactivationMessage(string message) => Create(ModalContentType.Deactivation, message);
+
+        public static Task<bool> GetYesNoResult(ModalContentViewModel model) => model.Answer.Task;
+
+        public static ModalContentViewModel ShowProgressBarWaiting(string message) => Create(ModalContentType.Progress, message);
+
+        public static ModalContentViewModel ShowLoadingIntroScreen() => Create(ModalContentType.LoadingIntro);
+
+        public static ModalContentViewModel HideModalContent() => Create(ModalContentType.None);
+
+        public static ModalContentViewModel ShowDockUpdateMessage(bool isUpdateCritical)
+        {
+            var model = Create(ModalContentType.DockUpdate);
+            model.IsUpdateCritical = isUpdateCritical;
+            return model;
+        }
+
+        /// <summary>A progress bar that follows the downloads.</summary>
+        public static ModalContentViewModel ShowDownloadProgressBar()
+        {
+            var model = Create(ModalContentType.DownloadProgress);
+            _eventAggregator.GetEvent<DownloadProgressChangedEvent>().Subscribe(args => model.Progress = args.Value);
+            return model;
+        }
+    }
+}
