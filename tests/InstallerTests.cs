@@ -114,7 +114,7 @@ namespace FenleTra.T4RDock.Tests
             Assert.Equal("T4R Apps", AppKey("a3000000-0000-4000-8000-000000000002").GetValue("Groups"));
             Assert.Equal("Curtain Walls", AppKey("a2000000-0000-4000-8000-000000000003").GetValue("ToolGroup"));
             Assert.Null(AppKey("a3000000-0000-4000-8000-000000000003"));
-            Assert.True(File.Exists(Path.Combine(ToolFolder("Smart Select", "1.0.0"), "Tool", "Tool.dll")));
+            Assert.True(File.Exists(Path.Combine(ToolFolder("Smart Select", "21.1.0"), "Tool", "Tool.dll")));
         }
 
         [Fact]

@@ -164,16 +164,16 @@ namespace FenleTra.T4RDock.Tests
         [Fact]
         public void S11_RibbonLookups_FindPanelsAndNewOnes()
         {
-            var tab = new Autodesk.Windows.RibbonTab { Id = "TOOLS 4 BIM" };
-            tab.Panels.Add(new Autodesk.Windows.RibbonPanel { Source = { Id = "CustomCtrl_%TOOLS 4 BIM%Select", Title = "Smart Select" } });
+            var tab = new Autodesk.Windows.RibbonTab { Id = "Smart Tools" };
+            tab.Panels.Add(new Autodesk.Windows.RibbonPanel { Source = { Id = "CustomCtrl_%Smart Tools%Select", Title = "Smart Select" } });
             Autodesk.Windows.ComponentManager.Ribbon.Tabs.Add(tab);
             var before = RevitRibbonUtils.CollectCurrentTabNamesAndPanelIds();
             tab.Panels.Add(new Autodesk.Windows.RibbonPanel { Source = { Id = "Browser", Title = "Smart Browser" } });
 
-            var found = RevitRibbonUtils.Find("TOOLS 4 BIM;;;Other", "Select", "Smart Select").Single();
+            var found = RevitRibbonUtils.Find("Smart Tools;;;Other", "Select", "Smart Select").Single();
             Assert.Same(tab, found.Item1);
             Assert.Equal("Smart Select", found.Item2.Single().Source.Title);
-            Assert.Equal(new[] { "Browser" }, RevitRibbonUtils.CollectDifferenceTabNamesAndPanelIds(before)["TOOLS 4 BIM"]);
+            Assert.Equal(new[] { "Browser" }, RevitRibbonUtils.CollectDifferenceTabNamesAndPanelIds(before)["Smart Tools"]);
             Autodesk.Windows.ComponentManager.Ribbon.Tabs.Remove(tab);
         }
 

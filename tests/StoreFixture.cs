@@ -19,8 +19,9 @@ namespace FenleTra.T4RDock.Tests
             foreach (var app in Apps)
             {
                 var parts = app.Split(':');
-                BuildInstaller(parts[0], parts[1], parts[2], "1.0.0");
+                BuildInstaller(parts[0], parts[1], parts[2], "21.1.0");
             }
+            TestTools.BuildToolMsi(Path.Combine(Folder, "files", "dock.msi"), "TOOLS 4 BIM Dock", "1.1.0", "Dock", Guid.NewGuid().ToString());
             File.WriteAllBytes(Path.Combine(Folder, "files", "select.png"), new byte[] { 137, 80, 78, 71 });
             Environment.SetEnvironmentVariable("PATH", AppDomain.CurrentDomain.BaseDirectory + ":" + Environment.GetEnvironmentVariable("PATH"));
             Server = new StoreServer(Folder, new Uri(Environment.GetEnvironmentVariable("T4RDOCK_SERVER_URL")).Port).Start();

@@ -85,20 +85,20 @@ namespace FenleTra.T4RDock.Tests
             var walls = Product("Curtain Walls");
             await new AppDownloader(_events).DownloadSingleProduct(walls, false);
             var installed = installer.InstallProduct(walls).Single();
-            Assert.EndsWith(Path.Combine("Curtain Walls", "1.0.0", "Tool"), (string)AppKey(installed.Guid).GetValue("AppConfiguration"));
+            Assert.EndsWith(Path.Combine("Curtain Walls", "21.1.0", "Tool"), (string)AppKey(installed.Guid).GetValue("AppConfiguration"));
 
-            _store.BuildInstaller("walls", "Curtain Walls", installed.Guid, "1.1.0");
+            _store.BuildInstaller("walls", "Curtain Walls", installed.Guid, "21.2.0");
             walls = Product("Curtain Walls");
             walls.Features[0].AppInstallStatus = AppStoreStatus.InstalledOnPcNeedsUpdate;
             await new AppDownloader(_events).DownloadSingleProduct(walls, false);
             var updated = installer.InstallProductUpdate(walls).Single();
             Assert.Equal(updated.AppConfigLocation, AppKey(installed.Guid).GetValue("AppConfiguration"));
-            Assert.Contains(Path.Combine("Curtain Walls", "1.1.0"), updated.AppConfigLocation);
+            Assert.Contains(Path.Combine("Curtain Walls", "21.2.0"), updated.AppConfigLocation);
 
             new UninstallService(Path.Combine(updated.AppConfigLocation, "InstallInfo.xml"), updated.InstallPathFinal).UninstallApp(null, false);
             Assert.False(File.Exists(Path.Combine(updated.AppConfigLocation, "Tool.dll")));
             Assert.Null(AppKey(installed.Guid));
-            _store.BuildInstaller("walls", "Curtain Walls", installed.Guid, "1.0.0");
+            _store.BuildInstaller("walls", "Curtain Walls", installed.Guid, "21.1.0");
             Assert.Empty(_errors);
         }
 

@@ -15,19 +15,21 @@ namespace FenleTra.T4RDock.Tests
             return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "t4rdock-tests", Guid.NewGuid().ToString("N"))).FullName;
         }
 
-        /// <summary>Writes a tool as its installer holds it: add-in manifest, assembly, Package.dtx and AppId.txt.</summary>
-        public static void WriteTool(string folder, string shortName, string appGuid, string componentGuid, string commercialType = "Free")
+        /// <summary>Writes a tool as its installer holds it: add-in manifest, assembly, Package.dtx and AppId.txt; the package's
+        /// version is 21 (Revit 2021) with the minor and build numbers of the tool's version.</summary>
+        public static void WriteTool(string folder, string shortName, string appGuid, string componentGuid, string commercialType = "Free", string version = "1.2.3")
         {
+            var numbers = version.Split('.');
             Directory.CreateDirectory(folder);
             File.WriteAllText(Path.Combine(folder, "Tool.addin"), "<RevitAddIns><AddIn Type=\"Application\"><Assembly>Tool.dll</Assembly></AddIn></RevitAddIns>");
             File.WriteAllText(Path.Combine(folder, "Tool.dll"), "dll");
             File.WriteAllText(Path.Combine(folder, "AppId.txt"), componentGuid + Environment.NewLine);
             File.WriteAllText(Path.Combine(folder, "Package.dtx"), $@"<?xml version=""1.0""?>
-<Package Title=""{shortName}"" VersionMinor=""2"" VersionBuild=""3"">
+<Package Title=""{shortName}"" VersionMinor=""{numbers[1]}"" VersionBuild=""{numbers[2]}"">
   <Definition Id=""{Guid.NewGuid()}"" Name=""{shortName}"" VersionMajor=""21"" />
   <Parameters><Parameter Key=""RibbonTabName"" Value=""TOOLS 4 BIM"" /></Parameters>
   <Components>
-    <Component Title=""{shortName}"" VersionMinor=""2"" VersionBuild=""3"">
+    <Component Title=""{shortName}"" VersionMinor=""{numbers[1]}"" VersionBuild=""{numbers[2]}"">
       <Definition Id=""{componentGuid}"" Name=""{shortName}"" VersionMajor=""21"" />
       <Parameters>
         <Parameter Key=""AppGuid"" Value=""{appGuid}"" />
@@ -45,7 +47,7 @@ namespace FenleTra.T4RDock.Tests
         public static string BuildToolMsi(string msiPath, string productName, string version, string shortName, string appGuid)
         {
             var source = NewFolder();
-            WriteTool(source, shortName, appGuid, Guid.NewGuid().ToString());
+            WriteTool(source, shortName, appGuid, Guid.NewGuid().ToString(), version: version);
             var wxs = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "tool.wxs");
             Run("wixl", $"-D \"Name={productName}\" -D Version={version} -D Src=. -o \"{msiPath}\" \"{wxs}\"", source);
             return msiPath;
