@@ -20,12 +20,11 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using System.Windows.Threading;
 
 namespace FenleTra.T4RDock.Activation
 {
     /// <summary>Licences of the TOOLS 4 BIM products: activation, trials, free-tool registration and deactivation, through the licensing agent.</summary>
-    public class ActivationViewModel : BindableBase, IActivationViewModel
+    public class ActivationViewModel : ViewModelBase, IActivationViewModel
     {
         private readonly IEventAggregator _eventAggregator;
         private readonly IAllAppsRepository _allAppsRepository;
@@ -42,8 +41,6 @@ namespace FenleTra.T4RDock.Activation
             ActivateCommand = new RelayCommand(o => _eventAggregator.GetEvent<StartActivationEvent>().Publish());
             DeactivateCommand = new RelayCommand(o => _eventAggregator.GetEvent<DeactivateEvent>().Publish());
         }
-
-        public Dispatcher ParentDispatcher { get; set; }
 
         public string ActivationKey { get; set; }
 
