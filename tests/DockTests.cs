@@ -62,7 +62,6 @@ namespace FenleTra.T4RDock.Tests
             foreach (var guid in guids) Registry.CurrentUser.DeleteSubKeyTree(RegistyConstants.PathToKeys + "\\" + guid, false);
         }
 
-        private static RegistryKey AppKey(string guid) => RegistryUtils.GetAppRegistryKey(RegistryHive.CurrentUser, DockConstant.CurrentRevitVersion, guid, false);
 
         private ProductModel Product(string name) => _apps.AllProducts.First(p => p.Name == name);
 
@@ -139,19 +138,19 @@ namespace FenleTra.T4RDock.Tests
             var args = new DownloadAndInstallSingleProductEventArgs { ProductGuid = select.Guid, ProductName = select.Name };
             _events.GetEvent<DownloadAndInstallSingleProductEvent>().Publish(args);
             Answer(false);
-            Assert.Null(AppKey(Select));
+            Assert.Null(TestTools.AppKey(Select));
 
             _events.GetEvent<DownloadAndInstallSingleProductEvent>().Publish(args);
             Answer(true);
             Assert.Equal("Successfully installed", Message());
-            Assert.Equal("Smart Select", AppKey(Select).GetValue("AppName"));
+            Assert.Equal("Smart Select", TestTools.AppKey(Select).GetValue("AppName"));
             Assert.Contains(Autodesk.Windows.ComponentManager.Ribbon.Tabs.Single(t => t.Id == "TOOLS 4 BIM").Panels, p => p.Source.Title == "Smart Browser" && p.IsVisible);
 
             Uninstalled(Select);
             StartDock();
             InstallWithTheDock("Select Tools", "Curtain Walls");
-            Assert.True(File.Exists(Path.Combine((string)AppKey(Walls).GetValue("AppConfiguration"), "Tool.dll")));
-            Assert.NotNull(AppKey(Select));
+            Assert.True(File.Exists(Path.Combine((string)TestTools.AppKey(Walls).GetValue("AppConfiguration"), "Tool.dll")));
+            Assert.NotNull(TestTools.AppKey(Select));
         }
 
         [Fact]
@@ -171,11 +170,11 @@ namespace FenleTra.T4RDock.Tests
                 Assert.True(_main.NeedsUpdate);
                 _events.GetEvent<StartUpdateEvent>().Publish(new StartUpdateEventArgs { ProductToUpdate = Product("Curtain Walls") });
                 Assert.Equal("Sucessfully installed", Message());
-                Assert.Contains(Path.Combine("Curtain Walls", "21.2.0"), (string)AppKey(Walls).GetValue("AppConfiguration"));
+                Assert.Contains(Path.Combine("Curtain Walls", "21.2.0"), (string)TestTools.AppKey(Walls).GetValue("AppConfiguration"));
 
                 _events.GetEvent<StartUpdateEvent>().Publish(new StartUpdateEventArgs { ProductsToUpdate = new List<ProductModel> { Product("Select Tools"), Product("Curtain Walls") } });
                 Assert.StartsWith("Successfully updated app", Message());
-                Assert.Contains(Path.Combine("Smart Browser", "21.2.0"), (string)AppKey(Browser).GetValue("AppConfiguration"));
+                Assert.Contains(Path.Combine("Smart Browser", "21.2.0"), (string)TestTools.AppKey(Browser).GetValue("AppConfiguration"));
             }
             finally
             {
@@ -190,23 +189,23 @@ namespace FenleTra.T4RDock.Tests
         {
             StartDock();
             InstallWithTheDock("Select Tools", "Curtain Walls");
-            var wallsFolder = (string)AppKey(Walls).GetValue("AppConfiguration");
+            var wallsFolder = (string)TestTools.AppKey(Walls).GetValue("AppConfiguration");
             _events.GetEvent<UninstallProductEvent>().Publish(new UninstallProductEventArgs { Product = Product("Curtain Walls") });
             Answer(true);
             Assert.Equal("Tool uninstalled successfully", Message());
-            Assert.Equal("True", AppKey(Walls).GetValue("UninstallOnNextStart"));
+            Assert.Equal("True", TestTools.AppKey(Walls).GetValue("UninstallOnNextStart"));
             Assert.True(File.Exists(Path.Combine(wallsFolder, "Tool.dll")));
 
             StartDock();
-            Assert.Null(AppKey(Walls));
+            Assert.Null(TestTools.AppKey(Walls));
             Assert.False(File.Exists(Path.Combine(wallsFolder, "Tool.dll")));
 
             _events.GetEvent<UninstallMultipleProductsEvent>().Publish(new UninstallMultipleProductsEventArgs { ProductsToUninstall = new List<ProductModel> { Product("Select Tools") } });
             Answer(true);
             Assert.StartsWith("Selected tools were uninstalled successfully", Message());
             StartDock();
-            Assert.Null(AppKey(Select));
-            Assert.Null(AppKey(Browser));
+            Assert.Null(TestTools.AppKey(Select));
+            Assert.Null(TestTools.AppKey(Browser));
         }
 
         [Fact]

@@ -24,7 +24,6 @@ namespace FenleTra.T4RDock.Tests
             return output;
         }
 
-        private static RegistryKey AppKey(string guid) => RegistryUtils.GetAppRegistryKey(RegistryHive.CurrentUser, AppInstallConstants.CurrentRevitVersion, guid, false);
 
         private static string ToolFolder(string name, string version) =>
             Path.Combine(AppInstallConstants.GetRootFolderForInstall(false), AppInstallConstants.FolderDockTools, AppInstallConstants.CurrentRevitVersion, name, version);
@@ -75,13 +74,13 @@ namespace FenleTra.T4RDock.Tests
             RunCustomAction("InstallToolsFromOptions", $"\"SOURCEDIR={folder}\" INSTALLAPPSFORLOCALMACHINE=False");
 
             Assert.True(File.Exists(Path.Combine(ToolFolder("Smart Select", "1.3.0"), "Tool", "Tool.dll")));
-            Assert.Equal("Smart Select", AppKey(select).GetValue("AppName"));
-            Assert.Equal("Select Tools", AppKey(select).GetValue("ToolGroup"));
-            Assert.Equal("T4R Apps", AppKey(browser).GetValue("Groups"));
-            Assert.Equal("true", AppKey(select).GetValue("IsVisibleInAppWindow"));
-            Assert.Equal("False", AppKey(browser).GetValue("IsVisibleInAppWindow"));
-            Assert.Equal("true", AppKey(browser).GetValue("RevitToolbarIsVisible"));
-            Assert.Equal("False", AppKey(select).GetValue("RevitToolbarIsVisible"));
+            Assert.Equal("Smart Select", TestTools.AppKey(select).GetValue("AppName"));
+            Assert.Equal("Select Tools", TestTools.AppKey(select).GetValue("ToolGroup"));
+            Assert.Equal("T4R Apps", TestTools.AppKey(browser).GetValue("Groups"));
+            Assert.Equal("true", TestTools.AppKey(select).GetValue("IsVisibleInAppWindow"));
+            Assert.Equal("False", TestTools.AppKey(browser).GetValue("IsVisibleInAppWindow"));
+            Assert.Equal("true", TestTools.AppKey(browser).GetValue("RevitToolbarIsVisible"));
+            Assert.Equal("False", TestTools.AppKey(select).GetValue("RevitToolbarIsVisible"));
         }
 
         [Fact]
@@ -95,9 +94,9 @@ namespace FenleTra.T4RDock.Tests
 
             RunCustomAction("InstallToolsFromFolder", $"\"SOURCEDIR={folder}\" \"ORIGINALDATABASE={Path.Combine(folder, "dock.msi")}\"");
 
-            Assert.Equal("Curtain Walls", AppKey(walls).GetValue("AppName"));
-            Assert.Equal("Free", AppKey(rebar).GetValue("AppCommerceType"));
-            Assert.Equal("True", AppKey(rebar).GetValue("IsVisibleInAppWindow"));
+            Assert.Equal("Curtain Walls", TestTools.AppKey(walls).GetValue("AppName"));
+            Assert.Equal("Free", TestTools.AppKey(rebar).GetValue("AppCommerceType"));
+            Assert.Equal("True", TestTools.AppKey(rebar).GetValue("IsVisibleInAppWindow"));
             Assert.True(Directory.Exists(ToolFolder("Rebar Tools", "1.1.0")));
             Assert.False(Directory.Exists(ToolFolder("TOOLS 4 BIM Dock", "3.0.0")));
         }
@@ -110,10 +109,10 @@ namespace FenleTra.T4RDock.Tests
             var output = RunCustomAction("InstallToolsFromInstallerName", $"\"ORIGINALDATABASE={installer}\"");
 
             Assert.Contains("App downloaded successfully Smart Browser", output);
-            Assert.Equal("Select Tools", AppKey("a3000000-0000-4000-8000-000000000001").GetValue("ToolGroup"));
-            Assert.Equal("T4R Apps", AppKey("a3000000-0000-4000-8000-000000000002").GetValue("Groups"));
-            Assert.Equal("Curtain Walls", AppKey("a2000000-0000-4000-8000-000000000003").GetValue("ToolGroup"));
-            Assert.Null(AppKey("a3000000-0000-4000-8000-000000000003"));
+            Assert.Equal("Select Tools", TestTools.AppKey("a3000000-0000-4000-8000-000000000001").GetValue("ToolGroup"));
+            Assert.Equal("T4R Apps", TestTools.AppKey("a3000000-0000-4000-8000-000000000002").GetValue("Groups"));
+            Assert.Equal("Curtain Walls", TestTools.AppKey("a2000000-0000-4000-8000-000000000003").GetValue("ToolGroup"));
+            Assert.Null(TestTools.AppKey("a3000000-0000-4000-8000-000000000003"));
             Assert.True(File.Exists(Path.Combine(ToolFolder("Smart Select", "21.1.0"), "Tool", "Tool.dll")));
         }
 

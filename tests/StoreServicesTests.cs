@@ -36,7 +36,6 @@ namespace FenleTra.T4RDock.Tests
 
         private static ProductModel Product(string name) => new AppStoreSourceProvider().GetAllProducts().Single(p => p.Name == name);
 
-        private static RegistryKey AppKey(string guid) => RegistryUtils.GetAppRegistryKey(RegistryHive.CurrentUser, DockConstant.CurrentRevitVersion, guid, false);
 
         [Fact]
         public void S1_Catalogue_BecomesProductModels()
@@ -85,19 +84,19 @@ namespace FenleTra.T4RDock.Tests
             var walls = Product("Curtain Walls");
             await new AppDownloader(_events).DownloadSingleProduct(walls, false);
             var installed = installer.InstallProduct(walls).Single();
-            Assert.EndsWith(Path.Combine("Curtain Walls", "21.1.0", "Tool"), (string)AppKey(installed.Guid).GetValue("AppConfiguration"));
+            Assert.EndsWith(Path.Combine("Curtain Walls", "21.1.0", "Tool"), (string)TestTools.AppKey(installed.Guid).GetValue("AppConfiguration"));
 
             _store.BuildInstaller("walls", "Curtain Walls", installed.Guid, "21.2.0");
             walls = Product("Curtain Walls");
             walls.Features[0].AppInstallStatus = AppStoreStatus.InstalledOnPcNeedsUpdate;
             await new AppDownloader(_events).DownloadSingleProduct(walls, false);
             var updated = installer.InstallProductUpdate(walls).Single();
-            Assert.Equal(updated.AppConfigLocation, AppKey(installed.Guid).GetValue("AppConfiguration"));
+            Assert.Equal(updated.AppConfigLocation, TestTools.AppKey(installed.Guid).GetValue("AppConfiguration"));
             Assert.Contains(Path.Combine("Curtain Walls", "21.2.0"), updated.AppConfigLocation);
 
             new UninstallService(Path.Combine(updated.AppConfigLocation, "InstallInfo.xml"), updated.InstallPathFinal).UninstallApp(null, false);
             Assert.False(File.Exists(Path.Combine(updated.AppConfigLocation, "Tool.dll")));
-            Assert.Null(AppKey(installed.Guid));
+            Assert.Null(TestTools.AppKey(installed.Guid));
             _store.BuildInstaller("walls", "Curtain Walls", installed.Guid, "21.1.0");
             Assert.Empty(_errors);
         }
@@ -111,7 +110,7 @@ namespace FenleTra.T4RDock.Tests
 
             var installed = installer.InstallMultipleProducts(products);
             Assert.Equal(new[] { "Smart Select", "Smart Browser", "Curtain Walls" }, installed.Select(a => a.Name));
-            Assert.Equal("Select Tools", AppKey(installed[1].Guid).GetValue("ToolGroup"));
+            Assert.Equal("Select Tools", TestTools.AppKey(installed[1].Guid).GetValue("ToolGroup"));
 
             products.ForEach(p => p.Features.ForEach(a => a.AppInstallStatus = AppStoreStatus.InstalledOnPcNeedsUpdate));
             products[1].Features[0].AppInstallStatus = AppStoreStatus.InstalledOnPcLatest;
@@ -135,7 +134,7 @@ namespace FenleTra.T4RDock.Tests
 
             Assert.True(File.Exists(addin));
             Assert.True(ExternalToolExtension.IsValrizoT4RExternalInstalled());
-            Assert.Equal("", AppKey(AppGuid.ValrizoForRevit).GetValue("AppConfiguration"));
+            Assert.Equal("", TestTools.AppKey(AppGuid.ValrizoForRevit).GetValue("AppConfiguration"));
         }
 
         [Fact]

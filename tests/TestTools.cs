@@ -10,6 +10,10 @@ namespace FenleTra.T4RDock.Tests
     /// <summary>Folders and tool packages the tests make.</summary>
     public static class TestTools
     {
+        /// <summary>An app's registry key, as the Dock registers it for the current user.</summary>
+        public static Microsoft.Win32.RegistryKey AppKey(string guid) =>
+            FenleTra.T4RDock.Services.Utils.RegistryUtils.GetAppRegistryKey(Microsoft.Win32.RegistryHive.CurrentUser, FenleTra.T4RDock.Models.Constants.DockConstant.CurrentRevitVersion, guid, false);
+
         public static string NewFolder()
         {
             return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "t4rdock-tests", Guid.NewGuid().ToString("N"))).FullName;

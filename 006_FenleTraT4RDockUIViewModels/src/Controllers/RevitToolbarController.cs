@@ -10,9 +10,11 @@ namespace FenleTra.T4RDock.UI.Controllers
     {
         public const string DefaultTab = "TOOLS 4 BIM";
 
+        private static string TabName(AppModel app) => string.IsNullOrWhiteSpace(app.RevitToolbarTabName) ? DefaultTab : app.RevitToolbarTabName;
+
         public void CreateToolbar(AppModel app)
         {
-            var tabName = string.IsNullOrWhiteSpace(app.RevitToolbarTabName) ? DefaultTab : app.RevitToolbarTabName;
+            var tabName = TabName(app);
             var panelName = app.RevitToolbarPanelName ?? app.Name;
             var found = RevitRibbonUtils.Find(tabName, panelName, app.Name);
             if (found.Count > 0)
@@ -31,8 +33,7 @@ namespace FenleTra.T4RDock.UI.Controllers
 
         public void HideToolbar(AppModel app)
         {
-            var tabName = string.IsNullOrWhiteSpace(app.RevitToolbarTabName) ? DefaultTab : app.RevitToolbarTabName;
-            RevitRibbonUtils.Find(tabName, app.RevitToolbarPanelName ?? app.Name, app.Name).SelectMany(f => f.Item2).ToList().ForEach(p => p.IsVisible = false);
+            RevitRibbonUtils.Find(TabName(app), app.RevitToolbarPanelName ?? app.Name, app.Name).SelectMany(f => f.Item2).ToList().ForEach(p => p.IsVisible = false);
         }
     }
 }

@@ -11,8 +11,9 @@ namespace FenleTra.T4RDock.Data.Repositories.AppRepositoriesMerge
     {
         public List<ProductModel> Merge(List<ProductModel> installed, List<ProductModel> store)
         {
-            var installedApps = installed.SelectMany(p => p.GetSingleApps()).GroupBy(a => a.Guid).ToDictionary(g => g.Key, g => g.First());
-            foreach (var app in store.SelectMany(p => p.GetSingleApps(false)))
+            var installedApps = installed.GetSingleApps().ToDictionary(a => a.Guid);
+            var storeApps = store.GetSingleApps(false);
+            foreach (var app in storeApps)
             {
                 if (!installedApps.TryGetValue(app.Guid, out var installedApp))
                 {
@@ -26,8 +27,8 @@ namespace FenleTra.T4RDock.Data.Repositories.AppRepositoriesMerge
                 app.IsVisibleInAppWindow = installedApp.IsVisibleInAppWindow;
                 app.CreateRevitToolbar = installedApp.CreateRevitToolbar;
             }
-            var storeApps = new HashSet<string>(store.SelectMany(p => p.GetSingleApps(false)).Select(a => a.Guid));
-            return store.Concat(installed.Where(p => p.Type != ProductType.ProductGroup && !p.GetSingleApps().Any(a => storeApps.Contains(a.Guid)))).ToList();
+            var storeGuids = new HashSet<string>(storeApps.Select(a => a.Guid));
+            return store.Concat(installed.Where(p => p.Type != ProductType.ProductGroup && !p.GetSingleApps().Any(a => storeGuids.Contains(a.Guid)))).ToList();
         }
     }
 }
