@@ -32,7 +32,10 @@ namespace FenleTra.T4RDock.Models
         public string Guid { get; set; }
         public string Name { get; set; }
         public string AppShortName { get; set; }
-        public string AppShortNameInternal => AppShortName?.ToLower();
+        public string AppShortNameInternal
+        {
+            get { return AppShortName?.ToLower(); }
+        }
         public string Description { get; set; }
         public string Version { get; set; }
         public string VersionHash { get; set; }
@@ -70,8 +73,14 @@ namespace FenleTra.T4RDock.Models
         public bool NeedsRestart { get; set; }
         public DocableMenu Menu { get; set; }
 
-        public Assembly Assembly => _assembly ?? (_assembly = Assembly.LoadFrom(AssemblyLocation));
+        public Assembly Assembly
+        {
+            get { return _assembly ?? (_assembly = Assembly.LoadFrom(AssemblyLocation)); }
+        }
 
-        public override string ToString() => Name;
+        public override string ToString()
+        {
+            return Name;
+        }
     }
 }

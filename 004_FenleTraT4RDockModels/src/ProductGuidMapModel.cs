@@ -1,6 +1,5 @@
 namespace FenleTra.T4RDock.Models
 {
-    /// <summary>Maps a store product to the product that its licences are issued for.</summary>
     public class ProductGuidMapModel
     {
         public string ProductGuid { get; set; }

@@ -48,6 +48,9 @@ namespace FenleTra.T4RDock.Models
         public List<ProductModel> Products { get; set; } = new List<ProductModel>();
         public List<ProductModel> ProductGroups { get; set; } = new List<ProductModel>();
 
-        public override string ToString() => Name;
+        public override string ToString()
+        {
+            return Name;
+        }
     }
 }

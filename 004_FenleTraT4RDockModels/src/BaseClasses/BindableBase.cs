@@ -6,7 +6,9 @@ namespace FenleTra.T4RDock.Models.BaseClasses
     {
         protected bool SetProperty<T>(ref T storage, T value, string propertyName)
         {
-            if (EqualityComparer<T>.Default.Equals(storage, value)) return false;
+            if (EqualityComparer<T>.Default.Equals(storage, value))
+                return false;
+
             storage = value;
             OnPropertyChanged(propertyName);
             return true;

@@ -14,8 +14,14 @@ namespace FenleTra.T4RDock.Models.BaseClasses
             _execute = execute;
         }
 
-        public bool CanExecute(object parameter) => true;
+        public bool CanExecute(object parameter)
+        {
+            return true;
+        }
 
-        public void Execute(object parameter) => _execute((T)parameter);
+        public void Execute(object parameter)
+        {
+            _execute((T)parameter);
+        }
     }
 }

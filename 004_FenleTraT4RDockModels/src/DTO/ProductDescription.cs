@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 namespace FenleTra.T4RDock.Models.DTO
 {
-    /// <summary>A product, product group or app of the store catalogue, as the store's JSON gives it.</summary>
     public class ProductDescription
     {
         public string Guid { get; set; }

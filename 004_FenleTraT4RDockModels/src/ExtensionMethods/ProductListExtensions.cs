@@ -5,7 +5,9 @@ namespace FenleTra.T4RDock.Models.ExtensionMethods
 {
     public static class ProductListExtensions
     {
-        /// <summary>The products that hold apps of those short names: any of them, or with allApps, only such apps.</summary>
+        /// <summary>
+        /// The products that hold apps of those short names: any of them, or with allApps, only such apps.
+        /// </summary>
         public static List<ProductModel> GetProductsByAppShortNames(this IEnumerable<ProductModel> products, IEnumerable<string> appShortNames, bool allApps)
         {
             var names = new HashSet<string>(appShortNames.Where(n => n != null).Select(n => n.ToLower()));

@@ -16,10 +16,19 @@ namespace FenleTra.T4RDock.Services.Logger
 
         private static Ac.Logging.FileLog Logging { get; set; }
 
-        public enum LogMode { ErrorLog = 1 }
+        public enum LogMode
+        {
+            ErrorLog = 1
+        }
 
-        public static void WriteLine(string text, Exception ex, LogMode mode) => WriteLine(text, ex, (int)mode);
-        public static void WriteLine(Exception ex, LogMode mode) => WriteLine(ex, (int)mode);
+        public static void WriteLine(string text, Exception ex, LogMode mode)
+        {
+            WriteLine(text, ex, (int)mode);
+        }
+        public static void WriteLine(Exception ex, LogMode mode)
+        {
+            WriteLine(ex, (int)mode);
+        }
 
         /// <summary>
         /// Writes the text to the log file.

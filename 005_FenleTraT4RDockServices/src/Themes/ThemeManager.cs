@@ -4,7 +4,12 @@ namespace FenleTra.T4RDock.Themes
 {
     public static class ThemeManager
     {
-        /// <summary>The vendor whose Dock this is, as the store and the mail service know it.</summary>
-        public static string GetVendorValue() => RegistyConstants.Vendor;
+        /// <summary>
+        /// The vendor whose Dock this is, as the store and the mail service know it.
+        /// </summary>
+        public static string GetVendorValue()
+        {
+            return RegistyConstants.Vendor;
+        }
     }
 }

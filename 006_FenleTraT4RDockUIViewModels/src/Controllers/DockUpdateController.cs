@@ -13,7 +13,6 @@ using System.Threading.Tasks;
 
 namespace FenleTra.T4RDock.UI.Controllers
 {
-    /// <summary>The Dock's own updates: the Dock product of the store catalogue, its installer downloaded and run.</summary>
     public class DockUpdateController
     {
         private readonly IEventAggregator _eventAggregator;
@@ -26,18 +25,28 @@ namespace FenleTra.T4RDock.UI.Controllers
             DockUpdateAvailable = Version.TryParse(LatestDock?.Version, out var latest) && latest > CurrentVersion;
         }
 
-        private static Version CurrentVersion => new Version(DockConstant.DockVersion);
+        private static Version CurrentVersion
+        {
+            get { return new Version(DockConstant.DockVersion); }
+        }
 
         public ProductModel LatestDock { get; }
 
         public bool DockUpdateAvailable { get; set; }
 
-        /// <summary>A new major version must be installed before anything else.</summary>
-        public bool IsUpdateCritical => DockUpdateAvailable && new Version(LatestDock.Version).Major > CurrentVersion.Major;
+        /// <summary>
+        /// A new major version must be installed before anything else.
+        /// </summary>
+        public bool IsUpdateCritical
+        {
+            get { return DockUpdateAvailable && new Version(LatestDock.Version).Major > CurrentVersion.Major; }
+        }
 
         public bool CriticalUpdateSkipped { get; set; }
 
-        /// <summary>Downloads the Dock's installer; its path, or empty when the download failed.</summary>
+        /// <summary>
+        /// Downloads the Dock's installer; its path, or empty when the download failed.
+        /// </summary>
         public async Task<string> DownloadDockUpdate(string installerUrl)
         {
             var path = Path.Combine(InputOutputUtils.GetTemporaryPath(), Path.GetFileName(new Uri(installerUrl).LocalPath));
@@ -45,7 +54,9 @@ namespace FenleTra.T4RDock.UI.Controllers
             {
                 Directory.CreateDirectory(InputOutputUtils.GetTemporaryPath());
                 using (var client = new WebClient())
+                {
                     await client.DownloadFileTaskAsync(installerUrl, path);
+                }
                 return path;
             }
             catch (Exception ex)
@@ -55,7 +66,9 @@ namespace FenleTra.T4RDock.UI.Controllers
             }
         }
 
-        /// <summary>Runs the Dock's installer; its exit code.</summary>
+        /// <summary>
+        /// Runs the Dock's installer; its exit code.
+        /// </summary>
         public int InstallDockUpdate(string installerLocation)
         {
             using (var process = Process.Start(new ProcessStartInfo("msiexec", $"/i \"{installerLocation}\"") { UseShellExecute = false, CreateNoWindow = true }))

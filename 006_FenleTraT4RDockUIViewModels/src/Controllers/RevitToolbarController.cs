@@ -5,12 +5,14 @@ using System.Linq;
 
 namespace FenleTra.T4RDock.UI.Controllers
 {
-    /// <summary>Shows and hides an app's panel on Revit's ribbon.</summary>
     public class RevitToolbarController
     {
         public const string DefaultTab = "TOOLS 4 BIM";
 
-        private static string TabName(AppModel app) => string.IsNullOrWhiteSpace(app.RevitToolbarTabName) ? DefaultTab : app.RevitToolbarTabName;
+        private static string TabName(AppModel app)
+        {
+            return string.IsNullOrWhiteSpace(app.RevitToolbarTabName) ? DefaultTab : app.RevitToolbarTabName;
+        }
 
         public void CreateToolbar(AppModel app)
         {

@@ -10,7 +10,6 @@ using System.Linq;
 
 namespace FenleTra.T4RDock.UI.Controllers
 {
-    /// <summary>Removes an installed app's files and registration.</summary>
     public class UninstallAppController
     {
         private readonly IInstalledAppRepository _installedAppRepository;

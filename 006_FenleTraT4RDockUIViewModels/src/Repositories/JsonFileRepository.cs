@@ -4,10 +4,12 @@ using System.IO;
 
 namespace FenleTra.T4RDock.Repositories
 {
-    /// <summary>Keeps a value as JSON in the Dock's application data folder, in a file named after its type.</summary>
     public class JsonFileRepository<T> : IRepository<T> where T : new()
     {
-        private string FilePath => ApplicationDataUtils.GetFileFullPath(typeof(T).Name + ".json", FileExistsAction.None);
+        private string FilePath
+        {
+            get { return ApplicationDataUtils.GetFileFullPath(typeof(T).Name + ".json", FileExistsAction.None); }
+        }
 
         public T Load()
         {

@@ -9,7 +9,9 @@ namespace FenleTra.MsiAppInstaller
         public const string FolderDockTools = DockConstant.FolderDockTools;
         public const string PackIconFolder = "PackIcons";
 
-        /// <summary>Tools are installed for the machine under ProgramData, else for the user under AppData.</summary>
+        /// <summary>
+        /// Tools are installed for the machine under ProgramData, else for the user under AppData.
+        /// </summary>
         public static string GetRootFolderForInstall(bool installAppsInProgramData, Environment.SpecialFolderOption option = Environment.SpecialFolderOption.None)
         {
             return Environment.GetFolderPath(installAppsInProgramData ? Environment.SpecialFolder.CommonApplicationData : Environment.SpecialFolder.ApplicationData, option);

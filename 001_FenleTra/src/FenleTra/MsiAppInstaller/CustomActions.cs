@@ -7,10 +7,11 @@ using System.Linq;
 
 namespace FenleTra.MsiAppInstaller
 {
-    /// <summary>The Dock installer's deferred custom actions; each reads the properties the installer hands it as CustomActionData.</summary>
     public class CustomActions
     {
-        /// <summary>Applies the dock settings and the network licence server chosen in the installer.</summary>
+        /// <summary>
+        /// Applies the dock settings and the network licence server chosen in the installer.
+        /// </summary>
         [CustomAction]
         public static ActionResult ApplyDockSettings(Session session)
         {
@@ -20,7 +21,9 @@ namespace FenleTra.MsiAppInstaller
             return ActionResult.Success;
         }
 
-        /// <summary>Installs the tools that an install-options XML beside the installer lists.</summary>
+        /// <summary>
+        /// Installs the tools that an install-options XML beside the installer lists.
+        /// </summary>
         [CustomAction]
         public static ActionResult InstallToolsFromOptions(Session session)
         {
@@ -29,7 +32,9 @@ namespace FenleTra.MsiAppInstaller
             return ActionResult.Success;
         }
 
-        /// <summary>Installs every tool .msi beside the installer.</summary>
+        /// <summary>
+        /// Installs every tool .msi beside the installer.
+        /// </summary>
         [CustomAction]
         public static ActionResult InstallToolsFromFolder(Session session)
         {
@@ -40,7 +45,9 @@ namespace FenleTra.MsiAppInstaller
             return ActionResult.Success;
         }
 
-        /// <summary>Downloads from the store and installs the products that the installer's file name lists.</summary>
+        /// <summary>
+        /// Downloads from the store and installs the products that the installer's file name lists.
+        /// </summary>
         [CustomAction]
         public static ActionResult InstallToolsFromInstallerName(Session session)
         {

@@ -8,7 +8,6 @@ using System.Collections.Generic;
 
 namespace FenleTra.MsiAppInstaller
 {
-    /// <summary>Registers an installed app, with the product and product groups it belongs to.</summary>
     public class RegistryController : RegisterAppToRegistryController
     {
         private const string UninstallOnNextStart = "UninstallOnNextStart";
@@ -36,13 +35,17 @@ namespace FenleTra.MsiAppInstaller
             });
         }
 
-        /// <summary>Marks an installed app to be uninstalled at the next start, when Revit no longer holds its files.</summary>
+        /// <summary>
+        /// Marks an installed app to be uninstalled at the next start, when Revit no longer holds its files.
+        /// </summary>
         public void SetAppForUninstall(AppModel app, ProductModel product)
         {
             RegistryUtils.CreateUpdateValueKey(GetAppRegistryKey(app), UninstallOnNextStart, true.ToString());
         }
 
-        /// <summary>Whether the app was marked to be uninstalled now.</summary>
+        /// <summary>
+        /// Whether the app was marked to be uninstalled now.
+        /// </summary>
         public bool UninstallApp(AppModel app)
         {
             return RegistryUtils.RetrieveRegisterValue(GetAppRegistryKey(app), UninstallOnNextStart) == true.ToString();

@@ -4,9 +4,11 @@ using System;
 
 namespace FenleTra.MsiExtractor
 {
-    /// <summary>Takes pairs of arguments, "package.msi" "target folder", and extracts each package's files into its folder.</summary>
     public static class Program
     {
+        /// <summary>
+        /// Takes pairs of arguments, "package.msi" "target folder", and extracts each package's files into its folder.
+        /// </summary>
         public static int Main(string[] args)
         {
             var result = 0;

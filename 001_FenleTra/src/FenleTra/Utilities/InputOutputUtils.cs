@@ -4,7 +4,9 @@ namespace FenleTra.Utilities
 {
     public static class InputOutputUtils
     {
-        /// <summary>The Dock's own temporary folder, with a closing separator.</summary>
+        /// <summary>
+        /// The Dock's own temporary folder, with a closing separator.
+        /// </summary>
         public static string GetTemporaryPath()
         {
             return Path.Combine(Path.GetTempPath(), "Tools4BimDock") + Path.DirectorySeparatorChar;

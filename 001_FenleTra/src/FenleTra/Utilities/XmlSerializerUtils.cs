@@ -15,7 +15,9 @@ namespace FenleTra.Utilities
             }
         }
 
-        /// <summary>The text of the first element of that name, or null.</summary>
+        /// <summary>
+        /// The text of the first element of that name, or null.
+        /// </summary>
         public static string RetrieveXmlElementValue(XmlReader reader, string elementName)
         {
             using (reader)

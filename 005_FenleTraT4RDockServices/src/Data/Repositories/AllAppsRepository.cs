@@ -6,7 +6,6 @@ using System.Linq;
 
 namespace FenleTra.T4RDock.Data.Repositories
 {
-    /// <summary>The installed and the store products, merged.</summary>
     public class AllAppsRepository : IAllAppsRepository
     {
         private readonly List<IAppRepository> _repositories;
@@ -21,7 +20,10 @@ namespace FenleTra.T4RDock.Data.Repositories
 
         public List<ProductModel> AllProducts { get; private set; }
 
-        public IEnumerable<ProductModel> GetAllProducts() => AllProducts;
+        public IEnumerable<ProductModel> GetAllProducts()
+        {
+            return AllProducts;
+        }
 
         public void Reload()
         {

@@ -12,7 +12,6 @@ using System.Linq;
 
 namespace FenleTra.T4RDock.Data.Repositories
 {
-    /// <summary>The installed apps, as RegistryController registered them, in their products and product groups.</summary>
     public class InstalledAppRepository : IInstalledAppRepository
     {
         private readonly IEventAggregator _eventAggregator;
@@ -22,7 +21,10 @@ namespace FenleTra.T4RDock.Data.Repositories
             _eventAggregator = eventAggregator;
         }
 
-        public List<ProductModel> AllProducts => GetAllProducts().ToList();
+        public List<ProductModel> AllProducts
+        {
+            get { return GetAllProducts().ToList(); }
+        }
 
         public IEnumerable<ProductModel> GetAllProducts()
         {
@@ -52,7 +54,10 @@ namespace FenleTra.T4RDock.Data.Repositories
 
         private static AppModel ReadApp(string guid, Microsoft.Win32.RegistryKey key)
         {
-            string Value(string name) => RegistryUtils.RetrieveRegisterValue(key, name);
+            string Value(string name)
+            {
+                return RegistryUtils.RetrieveRegisterValue(key, name);
+            }
             Enum.TryParse(Value("AppCommerceType"), out AppCommercialType commerceType);
             var app = new AppModel
             {

@@ -7,10 +7,12 @@ using System.Linq;
 
 namespace FenleTra.T4RDock.Data.Repositories
 {
-    /// <summary>The products of the store catalogue, read once.</summary>
     public class StoreAppsRepository : IAppRepository
     {
-        public List<ProductModel> AllProducts => GetAllProducts().ToList();
+        public List<ProductModel> AllProducts
+        {
+            get { return GetAllProducts().ToList(); }
+        }
 
         public IEnumerable<ProductModel> GetAllProducts()
         {

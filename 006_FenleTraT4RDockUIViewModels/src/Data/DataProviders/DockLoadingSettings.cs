@@ -1,6 +1,5 @@
 namespace FenleTra.T4RDock.Data.DataProviders
 {
-    /// <summary>What the Dock remembers between starts.</summary>
     public class DockLoadingSettings
     {
         public bool DockOpenFirstTime { get; set; } = true;

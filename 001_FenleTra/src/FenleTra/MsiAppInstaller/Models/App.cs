@@ -3,7 +3,6 @@ using System.Xml.Serialization;
 
 namespace FenleTra.MsiAppInstaller.Models
 {
-    /// <summary>A tool installer named in the install options, or found beside the installer.</summary>
     public class App
     {
         [XmlAttribute]

@@ -12,7 +12,9 @@ namespace FenleTra.MsiAppInstaller.Models
     {
         public static bool UseDefaultProxy = true;
 
-        /// <summary>The vendor's web server; the setting T4RDOCK_SERVER_URL points the Dock at another one.</summary>
+        /// <summary>
+        /// The vendor's web server; the setting T4RDOCK_SERVER_URL points the Dock at another one.
+        /// </summary>
         public static string ServerUrl = System.Environment.GetEnvironmentVariable("T4RDOCK_SERVER_URL") ?? "https://api.dock.example";
 
         public static string SourceUrl = $"{ServerUrl}/public/vendors/" +

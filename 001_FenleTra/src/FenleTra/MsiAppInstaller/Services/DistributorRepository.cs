@@ -4,16 +4,19 @@ using Microsoft.Deployment.WindowsInstaller;
 
 namespace FenleTra.MsiAppInstaller.Services
 {
-    /// <summary>The network licence server (distributor) the Dock asks for licences.</summary>
     public static class DistributorRepository
     {
         public const string DistributorUrlValue = "DistributorUrl";
 
-        /// <summary>Saves the server's address without asking the server.</summary>
+        /// <summary>
+        /// Saves the server's address without asking the server.
+        /// </summary>
         public static bool SaveWithoutCheck(string url, Session session)
         {
             var key = OptionsController.GetDockSettingsKey(true, SettingsModel.GetRegistryHive(), session);
-            if (key == null) return false;
+            if (key == null)
+                return false;
+
             OptionsController.CreateUpdateValueKey(key, DistributorUrlValue, url.Trim());
             return true;
         }

@@ -9,7 +9,9 @@ namespace FenleTra.MsiAppInstaller.Utils
 {
     public static class PackageReadUtils
     {
-        /// <summary>Reads an app's description from the Package.dtx and AppId.txt beside its assembly; null when they do not describe it.</summary>
+        /// <summary>
+        /// Reads an app's description from the Package.dtx and AppId.txt beside its assembly; null when they do not describe it.
+        /// </summary>
         public static AppDescription ReadAppForDeployment(string assemblyPath, Session session)
         {
             var eventAggregator = new EventAggregator();

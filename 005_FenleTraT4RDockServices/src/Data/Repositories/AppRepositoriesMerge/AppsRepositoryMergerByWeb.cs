@@ -5,8 +5,10 @@ using System.Linq;
 
 namespace FenleTra.T4RDock.Data.Repositories.AppRepositoriesMerge
 {
-    /// <summary>Takes the store's products as they are on the web and marks which of their apps are installed, and in which version;
-    /// installed products the store does not sell stay as they are installed.</summary>
+    /// <summary>
+    /// Takes the store's products as they are on the web and marks which of their apps are installed, and in which version;
+    /// installed products the store does not sell stay as they are installed.
+    /// </summary>
     public class AppsRepositoryMergerByWeb
     {
         public List<ProductModel> Merge(List<ProductModel> installed, List<ProductModel> store)

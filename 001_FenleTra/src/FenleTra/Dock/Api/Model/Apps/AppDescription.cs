@@ -1,6 +1,5 @@
 namespace FenleTra.Dock.Api.Model.Apps
 {
-    /// <summary>An app as its package describes it, for deployment.</summary>
     public class AppDescription : SmartRevitAppBase
     {
         public string AppShortName { get; set; }

@@ -2,7 +2,6 @@ using FenleTra.T4RDock.Models;
 
 namespace FenleTra.Dock.Api.Model.Apps
 {
-    /// <summary>What the Dock registers of an installed app.</summary>
     public class SmartRevitAppBase
     {
         public string AppGUID { get; set; }
