@@ -43,6 +43,7 @@ namespace FenleTra.T4RDock.Tests
         private void StartDock()
         {
             RepositoryOptionProvider.AppsStore = null;
+            Autodesk.Windows.ComponentManager.Ribbon.Tabs.Clear();
             new DockApplication().OnStartup(new UIControlledApplication());
             _main = DockApplication.MainViewModel;
             _events = DockApplication.EventAggregator;
@@ -138,6 +139,7 @@ namespace FenleTra.T4RDock.Tests
             var args = new DownloadAndInstallSingleProductEventArgs { ProductGuid = select.Guid, ProductName = select.Name };
             _events.GetEvent<DownloadAndInstallSingleProductEvent>().Publish(args);
             Answer(false);
+            Assert.False(_main.ModalContentModel.IsVisible);
             Assert.Null(TestTools.AppKey(Select));
 
             _events.GetEvent<DownloadAndInstallSingleProductEvent>().Publish(args);
@@ -302,6 +304,16 @@ namespace FenleTra.T4RDock.Tests
             Assert.Equal("Could not complete download.", Message());
             _events.GetEvent<ShowMessageEvent>().Publish(new ShowMessageEventArgs { Message = "Hello" });
             Assert.Equal("Hello", Message());
+            _main.ModalContentModel.OkCommand.Execute(null);
+            Assert.False(_main.ModalContentModel.IsVisible);
+        }
+
+        [Fact]
+        public void ShowDock_FromTheRibbon_ShowsTheDockPane()
+        {
+            var output = TestTools.Run("mono", "RevitHost.exe FenleTra.T4RDock.Dock.addin --run \"Show dock\"", AppDomain.CurrentDomain.BaseDirectory);
+            Assert.Contains("command 'Show dock' (FenleTra.T4RDock.UI.Commands.cShowDock): Succeeded", output);
+            Assert.Contains("dockable pane 'TOOLS 4 BIM Dock' shown", output);
         }
     }
 }

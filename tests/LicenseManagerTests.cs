@@ -83,7 +83,7 @@ namespace FenleTra.T4RDock.Tests
         }
 
         [Fact]
-        public void L4_Deactivation_NeedsAConnection_AndGivesBackTheListedLicences()
+        public void L4_Deactivation_NeedsAConnection_AndGivesBackTheSelectedLicence()
         {
             var window = OpenWindowModel();
             _store.Server.Dispose();
@@ -93,7 +93,7 @@ namespace FenleTra.T4RDock.Tests
             InternetConnectionService.WasChecked = false;
             Assert.True(InternetConnectionService.ServerConnectionAvailable());
 
-            // after the confirmation (a WPF message box), the listed licences are deactivated: the licence stand-in holds none
+            // after the confirmation (a WPF message box), the licence selected in the list is deactivated: the licence stand-in holds none
             Assert.Empty(window.ActivationVm.Deactivate());
             Assert.Empty(window.ActivationVm.GetAllActiveLicenses());
         }

@@ -1,18 +1,21 @@
+using Ac.Revit.Menu;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.UI;
 using FenleTra.MsiAppInstaller;
 using FenleTra.MsiAppInstaller.Controllers;
 using FenleTra.T4RDock.Data.DataProviders;
 using FenleTra.T4RDock.Data.Repositories;
+using FenleTra.T4RDock.Mui;
 using FenleTra.T4RDock.Repositories;
+using FenleTra.T4RDock.UI.Commands;
 using FenleTra.T4RDock.UI.Controllers;
 using FenleTra.T4RDock.UI.ViewModels;
 using Prism.Events;
 using System;
+using System.Reflection;
 
 namespace FenleTra.T4RDock.UI
 {
-    /// <summary>The Dock's start in Revit: makes the Dock's collaborators and MainViewModel, and registers the dock pane that shows it.</summary>
     [Regeneration(RegenerationOption.Manual)]
     [Transaction(TransactionMode.Manual)]
     public class DockApplication : IExternalApplication
@@ -30,6 +33,10 @@ namespace FenleTra.T4RDock.UI
             MainViewModel = new MainViewModel(EventAggregator, new JsonFileRepository<DockLoadingSettings>(), new RevitEventsController(), new JsonFileRepository<RecentlyUsedAppsOrderProvider>(),
                 new InstalledAppRepository(EventAggregator), new JsonFileRepository<NewsFeedIdProvider>(), new RegistryController(), new RevitToolbarController());
             application.RegisterDockablePane(DockPaneId, "TOOLS 4 BIM Dock", new DockPaneProvider(MainViewModel, EventAggregator));
+
+            Panel panel = new Panel("TOOLS 4 BIM Dock", MuiHelper.TranslateText("ribbonPanelTools4Bim", "Tools4BIM Dock"));
+            panel.Items.Add(new Command(typeof(cShowDock).FullName, MuiHelper.TranslateText("buttonShowDock", "Show dock"), Assembly.GetExecutingAssembly().Location, typeof(cShowDock).FullName));
+            MenuCreator.Create(application, panel, RevitToolbarController.DefaultTab);
             return Result.Succeeded;
         }
 

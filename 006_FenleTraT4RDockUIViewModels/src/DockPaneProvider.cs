@@ -6,7 +6,6 @@ using Prism.Events;
 
 namespace FenleTra.T4RDock.UI
 {
-    /// <summary>Gives Revit the Dock's page for its dock pane, shown at Revit's start when the settings say so.</summary>
     public class DockPaneProvider : IDockablePaneProvider
     {
         private readonly MainViewModel _mainViewModel;

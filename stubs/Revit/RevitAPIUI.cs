@@ -44,7 +44,23 @@ namespace Autodesk.Revit.UI
 
         public Dictionary<string, IDockablePaneProvider> DockablePanes { get; } = new Dictionary<string, IDockablePaneProvider>();
 
-        public void RegisterDockablePane(DockablePaneId id, string title, IDockablePaneProvider provider) => DockablePanes[title] = provider;
+        public void RegisterDockablePane(DockablePaneId id, string title, IDockablePaneProvider provider)
+        {
+            DockablePanes[title] = provider;
+            DockablePane.Titles[id.Guid] = title;
+        }
+    }
+
+    /// <summary>A registered dockable pane; showing it prints its title, as its WPF page does not run under Mono.</summary>
+    public class DockablePane
+    {
+        internal static readonly Dictionary<System.Guid, string> Titles = new Dictionary<System.Guid, string>();
+
+        public DockablePane(DockablePaneId id) { Id = id; }
+
+        public DockablePaneId Id { get; }
+
+        public void Show() => System.Console.WriteLine($"dockable pane '{Titles[Id.Guid]}' shown");
     }
 
     public class DockablePaneId
@@ -69,6 +85,8 @@ namespace Autodesk.Revit.UI
     public class UIApplication
     {
         public UIDocument ActiveUIDocument { get; set; }
+
+        public DockablePane GetDockablePane(DockablePaneId id) => new DockablePane(id);
     }
 
     public class UIDocument

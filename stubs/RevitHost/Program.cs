@@ -1,6 +1,6 @@
 // Stand-in for Revit, the host program of the add-ins (a CAD system, not rebuilt). It reads .addin manifests, starts
 // their external applications, prints the ribbon they built, runs a ribbon command by its text with an open document,
-// and shuts the applications down, printing what happens (dockable panes are registered, not shown: they are WPF):
+// and shuts the applications down, printing what happens (a dockable pane's WPF page is not built; showing it is printed):
 //   mono RevitHost.exe manifest.addin [manifest.addin ...] [--document Title] [--run "Button text" ...]
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;

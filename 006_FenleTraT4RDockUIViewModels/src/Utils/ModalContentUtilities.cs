@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 
 namespace FenleTra.T4RDock.UI.Utils
 {
-    /// <summary>Makes the modal contents the Dock shows.</summary>
     public static class ModalContentUtilities
     {
         private static IEventAggregator _eventAggregator;
@@ -15,22 +14,45 @@ namespace FenleTra.T4RDock.UI.Utils
             _eventAggregator = eventAggregator;
         }
 
-        private static ModalContentViewModel Create(ModalContentType type, string message = null) =>
-            new ModalContentViewModel(_eventAggregator) { ContentType = type, Message = message };
+        private static ModalContentViewModel Create(ModalContentType type, string message = null)
+        {
+            return new ModalContentViewModel(_eventAggregator) { ContentType = type, Message = message };
+        }
 
-        public static ModalContentViewModel ShowMessage(string message) => Create(ModalContentType.Message, message);
+        public static ModalContentViewModel ShowMessage(string message)
+        {
+            return Create(ModalContentType.Message, message);
+        }
 
-        public static ModalContentViewModel ShowYesNoMessage(string message) => Create(ModalContentType.YesNo, message);
+        public static ModalContentViewModel ShowYesNoMessage(string message)
+        {
+            return Create(ModalContentType.YesNo, message);
+        }
 
-        public static ModalContentViewModel ShowDeactivationMessage(string message) => Create(ModalContentType.Deactivation, message);
+        public static ModalContentViewModel ShowDeactivationMessage(string message)
+        {
+            return Create(ModalContentType.Deactivation, message);
+        }
 
-        public static Task<bool> GetYesNoResult(ModalContentViewModel model) => model.Answer.Task;
+        public static Task<bool> GetYesNoResult(ModalContentViewModel model)
+        {
+            return model.Answer.Task;
+        }
 
-        public static ModalContentViewModel ShowProgressBarWaiting(string message) => Create(ModalContentType.Progress, message);
+        public static ModalContentViewModel ShowProgressBarWaiting(string message)
+        {
+            return Create(ModalContentType.Progress, message);
+        }
 
-        public static ModalContentViewModel ShowLoadingIntroScreen() => Create(ModalContentType.LoadingIntro);
+        public static ModalContentViewModel ShowLoadingIntroScreen()
+        {
+            return Create(ModalContentType.LoadingIntro);
+        }
 
-        public static ModalContentViewModel HideModalContent() => Create(ModalContentType.None);
+        public static ModalContentViewModel HideModalContent()
+        {
+            return Create(ModalContentType.None);
+        }
 
         public static ModalContentViewModel ShowDockUpdateMessage(bool isUpdateCritical)
         {
@@ -39,7 +61,6 @@ namespace FenleTra.T4RDock.UI.Utils
             return model;
         }
 
-        /// <summary>A progress bar that follows the downloads.</summary>
         public static ModalContentViewModel ShowDownloadProgressBar()
         {
             var model = Create(ModalContentType.DownloadProgress);

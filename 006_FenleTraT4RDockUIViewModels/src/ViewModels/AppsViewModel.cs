@@ -13,7 +13,6 @@ using System.Linq;
 
 namespace FenleTra.T4RDock.UI.ViewModels
 {
-    /// <summary>The Dock's list of products: all of them, or the user's own.</summary>
     public class AppsViewModel : ViewModelBase
     {
         private readonly IAllAppsRepository _allAppsRepository;
@@ -30,11 +29,10 @@ namespace FenleTra.T4RDock.UI.ViewModels
 
         public List<ProductModel> AllProducts { get; private set; }
 
-        /// <summary>The products shown.</summary>
         public List<ProductModel> Products
         {
-            get => _products;
-            private set => SetProperty(ref _products, value, nameof(Products));
+            get { return _products; }
+            private set { SetProperty(ref _products, value, nameof(Products)); }
         }
 
         public bool AllToolsVisible { get; set; } = true;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 namespace FenleTra.T4RDock.UI.ViewModels
 {
-    /// <summary>Help and support: the products and licences a request can be about.</summary>
     public class HelpAndSupportViewModel : ViewModelBase
     {
         public HelpAndSupportViewModel(List<string> productNameList, List<LicenseItemModel> activeLicenses)

@@ -7,14 +7,16 @@ using Prism.Events;
 
 namespace FenleTra.T4RDock.UI.ViewModels
 {
-    /// <summary>A product the user has no licence for: buy, trial or activate.</summary>
     public class InactiveProductViewModel : ViewModelBase
     {
         public InactiveProductViewModel(ProductModel product, DockUpdateController dockUpdateController, IAppRepository appStoreRepository, IEventAggregator eventAggregator, IActivationViewModel activationViewModel)
         {
             CurrentProduct = product;
+            ActivationViewModel = activationViewModel;
         }
 
         public ProductModel CurrentProduct { get; }
+
+        public IActivationViewModel ActivationViewModel { get; }
     }
 }

@@ -6,22 +6,38 @@ using System.Windows.Input;
 
 namespace FenleTra.T4RDock.UI.ViewModels
 {
-    /// <summary>What the Dock shows over its current view: a message, a question, progress or the Dock's update.</summary>
     public class ModalContentViewModel : BindableBase
     {
         private int _progress;
+        private ModalContentType _contentType;
 
         public ModalContentViewModel(IEventAggregator eventAggregator)
         {
             YesCommand = new RelayCommand(o => Answer.TrySetResult(true));
-            NoCommand = new RelayCommand(o => Answer.TrySetResult(false));
+            NoCommand = new RelayCommand(o =>
+            {
+                Hide(o);
+                Answer.TrySetResult(false);
+            });
+            OkCommand = new RelayCommand(Hide);
             CancelDownloadCommand = new RelayCommand(o => eventAggregator.GetEvent<CancelDownloadEvent>().Publish());
             UpdateDockCommand = new RelayCommand(o => eventAggregator.GetEvent<DownloadAndInstallDockUpdate>().Publish());
         }
 
-        public ModalContentType ContentType { get; set; }
+        public ModalContentType ContentType
+        {
+            get { return _contentType; }
+            set
+            {
+                SetProperty(ref _contentType, value, nameof(ContentType));
+                OnPropertyChanged(nameof(IsVisible));
+            }
+        }
 
-        public bool IsVisible => ContentType != ModalContentType.None;
+        public bool IsVisible
+        {
+            get { return ContentType != ModalContentType.None; }
+        }
 
         public string Message { get; set; }
 
@@ -29,19 +45,25 @@ namespace FenleTra.T4RDock.UI.ViewModels
 
         public int Progress
         {
-            get => _progress;
-            set => SetProperty(ref _progress, value, nameof(Progress));
+            get { return _progress; }
+            set { SetProperty(ref _progress, value, nameof(Progress)); }
         }
 
         public ICommand YesCommand { get; }
 
         public ICommand NoCommand { get; }
 
+        public ICommand OkCommand { get; }
+
         public ICommand CancelDownloadCommand { get; }
 
         public ICommand UpdateDockCommand { get; }
 
-        /// <summary>The user's answer to a question.</summary>
         public TaskCompletionSource<bool> Answer { get; } = new TaskCompletionSource<bool>();
+
+        private void Hide(object obj)
+        {
+            ContentType = ModalContentType.None;
+        }
     }
 }

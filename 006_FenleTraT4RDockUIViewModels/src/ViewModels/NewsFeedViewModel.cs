@@ -11,7 +11,6 @@ using System.Linq;
 
 namespace FenleTra.T4RDock.UI.ViewModels
 {
-    /// <summary>The vendor's news, and whether any is unread.</summary>
     public class NewsFeedViewModel : ViewModelBase
     {
         private readonly IRepository<NewsFeedIdProvider> _newsFeedIdsProvider;
@@ -34,7 +33,9 @@ namespace FenleTra.T4RDock.UI.ViewModels
             NewsAvailable = News.Any(n => !read.Contains(n.Id));
         }
 
-        /// <summary>Marks the news shown as read.</summary>
+        /// <summary>
+        /// Marks the news shown as read.
+        /// </summary>
         public void SaveNewsFeedList()
         {
             var ids = _newsFeedIdsProvider.Load();

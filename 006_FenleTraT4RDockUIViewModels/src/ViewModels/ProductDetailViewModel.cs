@@ -11,9 +11,10 @@ using System.Collections.Generic;
 
 namespace FenleTra.T4RDock.UI.ViewModels
 {
-    /// <summary>A product's page: its details and information, or help and support.</summary>
     public class ProductDetailViewModel : ViewModelBase
     {
+        private IViewModel _currentTemplate;
+
         public ProductDetailViewModel(LicenseItemModel license, ProductModel product, ProductModel productGroup, IInstalledAppRepository installedAppRepository, IEventAggregator eventAggregator,
             RevitEventsController revitEventsController, IActivationViewModel activationViewModel, RevitToolbarController revitToolbarController, RecentProductsViewModel recentProductsViewModel, IRepository<DockLoadingSettings> dockLoadingSettingsProvider)
         {
@@ -34,8 +35,14 @@ namespace FenleTra.T4RDock.UI.ViewModels
 
         public ProductModel ParentProduct { get; set; }
 
-        /// <summary>What the page shows besides the product: help and support, or nothing.</summary>
-        public IViewModel CurrentTemplate { get; private set; }
+        /// <summary>
+        /// What the page shows besides the product: help and support, or nothing.
+        /// </summary>
+        public IViewModel CurrentTemplate
+        {
+            get { return _currentTemplate; }
+            private set { SetProperty(ref _currentTemplate, value, nameof(CurrentTemplate)); }
+        }
 
         public bool ProductInfoVisible { get; private set; }
 

@@ -9,7 +9,6 @@ using System.Linq;
 
 namespace FenleTra.T4RDock.UI.ViewModels
 {
-    /// <summary>The products the user opened last, the latest first.</summary>
     public class RecentProductsViewModel : ViewModelBase
     {
         private readonly AppsViewModel _appsViewModel;

@@ -9,7 +9,6 @@ using System.Linq;
 
 namespace FenleTra.T4RDock.UI.ViewModels
 {
-    /// <summary>The installed products that have updates, and the Dock's own update.</summary>
     public class UpdatesViewModel : ViewModelBase
     {
         public UpdatesViewModel(IEventAggregator eventAggregator, AppsViewModel appsViewModel, IActivationViewModel activationViewModel, DockUpdateController dockUpdateController)

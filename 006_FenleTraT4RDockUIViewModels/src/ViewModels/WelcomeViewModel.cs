@@ -7,7 +7,6 @@ using Prism.Events;
 
 namespace FenleTra.T4RDock.UI.ViewModels
 {
-    /// <summary>The welcome shown when the Dock opens the first time, or to announce a critical Dock update.</summary>
     public class WelcomeViewModel : ViewModelBase
     {
         public WelcomeViewModel(WelcomeDataRepository welcomeDataRepository, IEventAggregator eventAggregator, IRepository<DockLoadingSettings> dockLoadingSettingsProvider)

@@ -23,7 +23,6 @@ using System.Windows.Input;
 
 namespace FenleTra.T4RDock.Activation
 {
-    /// <summary>Licences of the TOOLS 4 BIM products: activation, trials, free-tool registration and deactivation, through the licensing agent.</summary>
     public class ActivationViewModel : ViewModelBase, IActivationViewModel
     {
         private readonly IEventAggregator _eventAggregator;
@@ -50,12 +49,13 @@ namespace FenleTra.T4RDock.Activation
 
         public ICommand DeactivateCommand { get; }
 
-        /// <summary>The licences the licence manager lists; the selected ones are deactivated.</summary>
         public List<LicenseItemModel> Licenses
         {
-            get => _licenses;
-            private set => SetProperty(ref _licenses, value, nameof(Licenses));
+            get { return _licenses; }
+            private set { SetProperty(ref _licenses, value, nameof(Licenses)); }
         }
+
+        public LicenseItemModel SelectedLicense { get; set; }
 
         public void Load()
         {
@@ -111,7 +111,9 @@ namespace FenleTra.T4RDock.Activation
             }
         }
 
-        /// <summary>Activates the key typed in; returns the short names of the apps it licenses.</summary>
+        /// <summary>
+        /// Activates the key typed in; returns the short names of the apps it licenses.
+        /// </summary>
         public async Task<List<string>> ActivateAppsAsync()
         {
             var key = ActivationKey?.Trim();
@@ -133,17 +135,18 @@ namespace FenleTra.T4RDock.Activation
             }
         }
 
-        /// <summary>Deactivates the listed licences; returns the short names of the apps they licensed.</summary>
+        /// <summary>
+        /// Deactivates the licence selected in the list; returns the short names of the apps it licensed.
+        /// </summary>
         public List<string> Deactivate()
         {
-            var features = new List<string>();
-            foreach (var license in _agent.StoredLicenses.Where(l => _licenses.Any(i => i.LicenseKey == l.ActivationKey)).ToList())
+            var license = _agent.StoredLicenses.FirstOrDefault(l => l.ActivationKey == SelectedLicense?.LicenseKey);
+            if (license == null)
             {
-                _agent.Deactivate(license);
-                DeactivationUtils.AddLicenseKeyToFile(license.ActivationKey);
-                features.AddRange(license.Features);
+                return new List<string>();
             }
-            return features;
+            RemoveLicense(license.ActivationKey);
+            return license.Features;
         }
 
         public bool RemoveLicense(string licenseKey)
@@ -176,7 +179,9 @@ namespace FenleTra.T4RDock.Activation
             _trialType = trialType;
         }
 
-        /// <summary>Sends the vendor the trial request for the product chosen by StartTrial; true when the vendor took it.</summary>
+        /// <summary>
+        /// Sends the vendor the trial request for the product chosen by StartTrial; true when the vendor took it.
+        /// </summary>
         public async Task<bool> SendTrialRequest()
         {
             var response = await new EmailService().SendEmail(AppStoreSourceConstants.GetTrialRequestUrl(),
