@@ -5,6 +5,7 @@ using FenleTra.T4RDock.UI.ViewModels;
 using Prism.Events;
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -26,6 +27,11 @@ namespace FenleTra.T4RDock.UI.Views
         private static T Context<T>(object sender)
         {
             return (T)((FrameworkElement)sender).DataContext;
+        }
+
+        private static List<ProductModel> SelectedProducts(object sender)
+        {
+            return ((IList)((FrameworkElement)sender).Tag).Cast<ProductModel>().ToList();
         }
 
         private void GoBackToAllApps_Click(object sender, RoutedEventArgs e)
@@ -54,14 +60,12 @@ namespace FenleTra.T4RDock.UI.Views
 
         private void InstallSelected_Click(object sender, RoutedEventArgs e)
         {
-            var products = ((IList)((FrameworkElement)sender).Tag).Cast<ProductModel>().ToList();
-            _eventAggregator.GetEvent<DownloadAndInstallMultipleProductsEvent>().Publish(new DownloadAndInstallMultipleProductsEventArgs { ProductsToInstall = products });
+            _eventAggregator.GetEvent<DownloadAndInstallMultipleProductsEvent>().Publish(new DownloadAndInstallMultipleProductsEventArgs { ProductsToInstall = SelectedProducts(sender) });
         }
 
         private void UninstallSelected_Click(object sender, RoutedEventArgs e)
         {
-            var products = ((IList)((FrameworkElement)sender).Tag).Cast<ProductModel>().ToList();
-            _eventAggregator.GetEvent<UninstallMultipleProductsEvent>().Publish(new UninstallMultipleProductsEventArgs { ProductsToUninstall = products });
+            _eventAggregator.GetEvent<UninstallMultipleProductsEvent>().Publish(new UninstallMultipleProductsEventArgs { ProductsToUninstall = SelectedProducts(sender) });
         }
 
         private void InstallProduct_Click(object sender, RoutedEventArgs e)
