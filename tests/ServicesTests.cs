@@ -7,6 +7,7 @@ using FenleTra.T4RDock.Models.Constants;
 using FenleTra.T4RDock.Mui;
 using FenleTra.T4RDock.Services;
 using FenleTra.T4RDock.Services.Installation;
+using FenleTra.T4RDock.Services.Installation.GenericTools;
 using FenleTra.T4RDock.Services.Logger;
 using FenleTra.T4RDock.Services.Utils;
 using Microsoft.Win32;
@@ -56,10 +57,12 @@ namespace FenleTra.T4RDock.Tests
         public void S3_ReadApp_FromPackageDtxAndAppId()
         {
             var folder = TestTools.NewFolder();
-            var guid = Guid.NewGuid().ToString();
-            TestTools.WriteTool(folder, "Smart Select", guid, Guid.NewGuid().ToString(), "Commercial");
+            string guid = Guid.NewGuid().ToString(), component = Guid.NewGuid().ToString();
+            TestTools.WriteTool(folder, "Smart Select", guid, component, "Commercial");
+            File.WriteAllText(Path.Combine(folder, "AppId.txt"), component + "//PS_RL" + Environment.NewLine);
+            var reader = new ReadAppFromDtx(new EventAggregator());
 
-            var app = new ReadAppFromDtx(new EventAggregator()).ReadApp(new AppModel { Name = "Smart Select" }, Path.Combine(folder, "Tool.dll"));
+            var app = reader.ReadApp(new AppModel { Name = "Smart Select" }, Path.Combine(folder, "Tool.dll"));
 
             Assert.Equal(guid, app.Guid);
             Assert.Equal("Smart Select", app.AppShortName);
@@ -68,6 +71,8 @@ namespace FenleTra.T4RDock.Tests
             Assert.Equal("TOOLS 4 BIM", app.RevitToolbarTabName);
             Assert.Equal(AppCommercialType.Commercial, app.AppCommerceType);
             Assert.Equal(folder, app.AppConfigLocation);
+            Assert.Equal("TOOLS 4 BIM", reader.ReadRibbonTabName(Path.Combine(folder, "Tool.dll")));
+            Assert.Equal(new[] { component, "TOOLS 4 BIM", "TOOLS 4 BIM" }, reader.ReadAppsMenuSettings(Path.Combine(folder, "Tool.dll")));
         }
 
         [Fact]
@@ -86,6 +91,11 @@ namespace FenleTra.T4RDock.Tests
             Assert.True(File.Exists(Path.Combine(Path.GetDirectoryName(folder), "Package.dtx")));
             Assert.Equal(pelvodor, app.Guid);
             Assert.Equal("21.15.11026.0", app.Version);
+
+            var provider = new GenericToolsProvider("Pelvodor", "Pelvodor ICS", "2021", pelvodor);
+            provider.SetAddinDllData(Path.Combine(folder, "Tool.addin"));
+            provider.CreateDtxFile(folder);
+            Assert.Contains("<Parameter Key=\"Assembly\" Value=\"Tool.dll\" />", File.ReadAllText(Path.Combine(folder, "Package.dtx")));
         }
 
         [Fact]

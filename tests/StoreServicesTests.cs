@@ -90,6 +90,7 @@ namespace FenleTra.T4RDock.Tests
             walls = Product("Curtain Walls");
             walls.Features[0].AppInstallStatus = AppStoreStatus.InstalledOnPcNeedsUpdate;
             await new AppDownloader(_events).DownloadSingleProduct(walls, false);
+            walls.Features.Insert(0, new AppModel { Name = "Rebar Tools", AppInstallStatus = AppStoreStatus.InstalledOnPcNeedsUpdate, InstallPathFinal = Path.Combine(TestTools.NewFolder(), "21.2.0") });
             var updated = installer.InstallProductUpdate(walls).Single();
             Assert.Equal(updated.AppConfigLocation, TestTools.AppKey(installed.Guid).GetValue("AppConfiguration"));
             Assert.Contains(Path.Combine("Curtain Walls", "21.2.0"), updated.AppConfigLocation);
@@ -98,7 +99,7 @@ namespace FenleTra.T4RDock.Tests
             Assert.False(File.Exists(Path.Combine(updated.AppConfigLocation, "Tool.dll")));
             Assert.Null(TestTools.AppKey(installed.Guid));
             _store.BuildInstaller("walls", "Curtain Walls", installed.Guid, "21.1.0");
-            Assert.Empty(_errors);
+            Assert.StartsWith("Cannot find app files", _errors.Single());
         }
 
         [Fact]
@@ -119,7 +120,7 @@ namespace FenleTra.T4RDock.Tests
         }
 
         [Fact]
-        public void InstallProduct_ValrizoForRevit_IsInstalledByItsOwnInstaller()
+        public void InstallProduct_ValrizoForRevit_IsInstalledByItsOwnInstaller_AndTheOtherToolsByTheDock()
         {
             var addin = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Autodesk", "Revit", "Addins", DockConstant.CurrentRevitVersion, "Valrizo.addin");
             File.Delete(addin);
@@ -127,14 +128,23 @@ namespace FenleTra.T4RDock.Tests
             TestTools.WriteTool(source, "Valrizo", AppGuid.ValrizoForRevit, Guid.NewGuid().ToString());
             var msi = Path.Combine(source, "valrizo.msi");
             TestTools.Run("wixl", $"-D Src=. -o \"{msi}\" \"{Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "valrizo.wxs")}\"", source);
-            var product = new ProductModel { Name = "Valrizo", Features = { new AppModel { Guid = AppGuid.ValrizoForRevit, Name = "Valrizo for Revit", AppInstallerLocation = msi } } };
+            var rebar = Guid.NewGuid().ToString();
+            var rebarMsi = TestTools.BuildToolMsi(Path.Combine(source, "rebar.msi"), "Rebar Tools 2021", "1.0.0", "Rebar Tools", rebar);
+            var product = new ProductModel { Name = "Valrizo", Features = { new AppModel { Guid = AppGuid.ValrizoForRevit, Name = "Valrizo for Revit", AppInstallerLocation = msi },
+                new AppModel { Guid = rebar, Name = "Rebar Tools", AppInstallerLocation = rebarMsi } } };
+            var installer = new AppInstaller(_events, new RegistryController());
 
             Assert.False(ExternalToolExtension.IsValrizoT4RExternalInstalled());
-            new AppInstaller(_events, new RegistryController()).InstallProduct(product);
+            Assert.Equal("Rebar Tools", installer.InstallProduct(product).Single().Name);
 
             Assert.True(File.Exists(addin));
             Assert.True(ExternalToolExtension.IsValrizoT4RExternalInstalled());
             Assert.Equal("", TestTools.AppKey(AppGuid.ValrizoForRevit).GetValue("AppConfiguration"));
+
+            TestTools.BuildToolMsi(rebarMsi, "Rebar Tools 2021", "1.1.0", "Rebar Tools", rebar);
+            product.Features.ForEach(a => a.AppInstallStatus = AppStoreStatus.InstalledOnPcNeedsUpdate);
+            installer.InstallMultipleProductUpdates(new[] { product });
+            Assert.Contains(Path.Combine("Rebar Tools", "1.1.0"), (string)TestTools.AppKey(rebar).GetValue("AppConfiguration"));
         }
 
         [Fact]
@@ -145,6 +155,8 @@ namespace FenleTra.T4RDock.Tests
             Assert.Same(dates, RepositoryOptionProvider.MaintenanceDates);
 
             await new LicenseMaintenanceDatesWebRequestService().CreateGuidMapModelsAsync();
+            Assert.Equal("b2000000-0000-4000-8000-000000000002", RepositoryOptionProvider.GetProductGuidMapList().Single().LicenseGuid);
+            RepositoryOptionProvider.ProductGuidMapList = null;
             Assert.Equal("b2000000-0000-4000-8000-000000000002", RepositoryOptionProvider.GetProductGuidMapList().Single().LicenseGuid);
         }
 

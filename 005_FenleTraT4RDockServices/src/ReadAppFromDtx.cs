@@ -257,6 +257,8 @@ namespace FenleTra.T4RDock.Services
                         string appGuid = File.ReadAllText(Path.Combine(Path.GetDirectoryName(fullPathToMainDll), @"AppId.txt"));
 
                         appGuid = appGuid.Replace(System.Environment.NewLine, "");
+                        appGuid = appGuid.Replace(@"//PS_RL", "");
+                        appGuid = appGuid.Replace(@"//ps_rl", "");
 
                         Component component = package.Components.GetComponent(appGuid);
 
@@ -269,8 +271,9 @@ namespace FenleTra.T4RDock.Services
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                LoggerInternal.WriteLine($"ErrId:01ae4f75-fea1-4514-9fc0-a5021e7daa78\nUnexpected error occurred\nReadAppsMenuSettings() error reading file.", ex);
             }
             return lines;
         }
@@ -291,8 +294,8 @@ namespace FenleTra.T4RDock.Services
                         string appGuid = File.ReadAllText(Path.Combine(Path.GetDirectoryName(fullPathToMainDll), @"AppId.txt"));
 
                         appGuid = appGuid.Replace(System.Environment.NewLine, "");
-
-
+                        appGuid = appGuid.Replace(@"//PS_RL", "");
+                        appGuid = appGuid.Replace(@"//ps_rl", "");
                         Component component = package.Components.GetComponent(appGuid);
 
                         if (component != null)

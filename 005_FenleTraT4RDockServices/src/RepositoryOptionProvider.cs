@@ -25,7 +25,7 @@ namespace FenleTra.T4RDock.Services
             {
                 LicenseMaintenanceDatesWebRequestService service = new LicenseMaintenanceDatesWebRequestService();
                 await service.CreateGuidMapModelsAsync();
-            });
+            }).Wait();
 
 
 

@@ -78,7 +78,7 @@ namespace FenleTra.T4RDock.Services.Installation
                         RegistryUtils.CreateUpdateValueKey(new RegistryController().GetAppRegistryKey(addOutsideDock.FirstOrDefault()), "AppConfiguration", string.Empty);
                     }
                 }
-                else if (add.Any())
+                if (add.Any())
                 {
                     ExtractApps(add);
                 }
@@ -287,7 +287,7 @@ namespace FenleTra.T4RDock.Services.Installation
                                     {
                                         try
                                         {
-                                            XmlReader xmlReader = XmlReader.Create(addin);
+                                            using XmlReader xmlReader = XmlReader.Create(addin);
                                             var assemblyLocation = XmlSerializerUtils.RetrieveXmlElementValue(xmlReader, "Assembly");
                                             var fileName = assemblyLocation.Split('\\').Last().ToString();
                                             var directoryPath = Path.GetDirectoryName(addin);
@@ -377,7 +377,7 @@ namespace FenleTra.T4RDock.Services.Installation
                             }
                         }
                     }
-                    else if (apps.Any())
+                    if (apps.Any())
                     {
                         ExtractApps(apps);
                     }
@@ -476,7 +476,7 @@ namespace FenleTra.T4RDock.Services.Installation
                         {
                             try
                             {
-                                XmlReader xmlReader = XmlReader.Create(addin);
+                                using XmlReader xmlReader = XmlReader.Create(addin);
                                 var assemblyLocation = XmlSerializerUtils.RetrieveXmlElementValue(xmlReader, "Assembly");
                                 var fileName = assemblyLocation.Split('\\').Last().ToString();
                                 var directoryPath = Path.GetDirectoryName(addin);
@@ -576,7 +576,7 @@ namespace FenleTra.T4RDock.Services.Installation
         /// <param name="apps">apps to extract - model of AppModel functionality</param>
         private void ExtractApps(List<AppModel> apps)
         {
-            Process proc = new Process();
+            using Process proc = new Process();
             proc.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
             proc.StartInfo.FileName = PathLocator.GetInstallLocation().LocalPath + "FenleTra.MsiExtractor.exe";
             foreach (AppModel app in apps)
@@ -596,7 +596,10 @@ namespace FenleTra.T4RDock.Services.Installation
                         app.InstallPathFinal = appInstallPath;
                     }
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    LoggerInternal.WriteLine($"ErrId:c0ecf88ea67149a6a55212503bf0470e\nExtractApps install path failure for " + app.Name, ex);
+                }
             }
             proc.StartInfo.Verb = "runas";
             proc.Start();
@@ -614,7 +617,7 @@ namespace FenleTra.T4RDock.Services.Installation
 
                 string msiArguments = $"/i \"{msiPath}\"";
 
-                Process msiProcess = Process.Start(new ProcessStartInfo("msiexec", msiArguments)
+                using Process msiProcess = Process.Start(new ProcessStartInfo("msiexec", msiArguments)
                 {
                     UseShellExecute = false,
                     CreateNoWindow = true
@@ -637,7 +640,7 @@ namespace FenleTra.T4RDock.Services.Installation
 
             string installPathFinal = extractedApp.InstallPathFinal;
 
-            if (string.IsNullOrEmpty(installPathFinal))
+            if (string.IsNullOrEmpty(installPathFinal) || !Directory.Exists(installPathFinal))
             {
                 return new string[0];
             }
@@ -669,7 +672,7 @@ namespace FenleTra.T4RDock.Services.Installation
         /// <returns>install path in format string</returns>
         public string GetValueFromXml(string path, string propertyName)
         {
-            XmlReader xmlReader = XmlReader.Create(path);
+            using XmlReader xmlReader = XmlReader.Create(path);
             return XmlSerializerUtils.RetrieveXmlElementValue(xmlReader, propertyName);
         }
 

@@ -127,7 +127,7 @@ namespace FenleTra.T4RDock.Services.Installation
         {
             CommonMemLog.WriteLine(".DeleteRegistryInformation('" + ignoreErrors.ToString() + "').");
 
-            var hkey = RegistryUtils.GetBaseRegisterKey(localMachineMode ? Microsoft.Win32.RegistryHive.LocalMachine : Microsoft.Win32.RegistryHive.CurrentUser);
+            using var hkey = RegistryUtils.GetBaseRegisterKey(localMachineMode ? Microsoft.Win32.RegistryHive.LocalMachine : Microsoft.Win32.RegistryHive.CurrentUser);
 
             if (deleteKeys != null && deleteKeys.Count > 0)
             {
@@ -136,7 +136,8 @@ namespace FenleTra.T4RDock.Services.Installation
                     string keyPath = RegistyConstants.PathToKeys + "\\" + usedRegistryKeys;
                     try
                     {
-                        if (hkey.OpenSubKey(keyPath) != null)
+                        using var subKey = hkey.OpenSubKey(keyPath);
+                        if (subKey != null)
                         {
                             hkey.DeleteSubKeyTree(keyPath);
                             CommonMemLog.WriteLine(".DeleteRegistryInformation() deleted key '" + keyPath + "'.");
@@ -165,7 +166,7 @@ namespace FenleTra.T4RDock.Services.Installation
                     foreach (string usedRegistryKeys in usedRootRegistryKeys)
                     {
                         path = Path.Combine(path, usedRegistryKeys);
-                        var rKey = hkey.OpenSubKey(path, Microsoft.Win32.RegistryKeyPermissionCheck.ReadSubTree);
+                        using var rKey = hkey.OpenSubKey(path, Microsoft.Win32.RegistryKeyPermissionCheck.ReadSubTree);
                         if (rKey != null && rKey.SubKeyCount == 0)
                         {
                             try
@@ -236,7 +237,7 @@ namespace FenleTra.T4RDock.Services.Installation
                                     string rToolFolder = Path.Combine(rFolder, revitVersion, appName);
                                     if (Directory.Exists(rToolFolder))
                                     {
-                                        Directory.Delete(rToolFolder);
+                                        Directory.Delete(rToolFolder, true);
                                     }
                                 }
                                 else

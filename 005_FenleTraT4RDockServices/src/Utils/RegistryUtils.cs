@@ -26,28 +26,28 @@ namespace FenleTra.T4RDock.Services.Utils
         public static RegistryKey GetAppRegistryKey(RegistryHive registryHive,string revitVersion,string AppGuid,bool createIfNotExist)
         {
             string errorMessage = ""; 
-            RegistryKey baseKey = GetBaseRegisterKey(registryHive);
+            using RegistryKey baseKey = GetBaseRegisterKey(registryHive);
             if (baseKey != null)
             {
-                RegistryKey softwareRegistryKey = RetrieveCreateRegisterKey(
+                using RegistryKey softwareRegistryKey = RetrieveCreateRegisterKey(
                         baseKey, Ac.Dock.AppRemover.Model.RegistyConstants.Software, createIfNotExist, ref errorMessage);
                 if (softwareRegistryKey != null)
                 {
-                    RegistryKey ownerRegistryKey = RetrieveCreateRegisterKey(
+                    using RegistryKey ownerRegistryKey = RetrieveCreateRegisterKey(
                         softwareRegistryKey, Ac.Dock.AppRemover.Model.RegistyConstants.Owner, createIfNotExist, ref errorMessage);
                     if (ownerRegistryKey != null)
                     {
-                        RegistryKey launcherRegistryKey = RetrieveCreateRegisterKey(
+                        using RegistryKey launcherRegistryKey = RetrieveCreateRegisterKey(
                             ownerRegistryKey, Ac.Dock.AppRemover.Model.RegistyConstants.LauncherName, createIfNotExist, ref errorMessage);
                         if (launcherRegistryKey != null)
                         {
 
-                            RegistryKey appsRegistryKey = RetrieveCreateRegisterKey(
+                            using RegistryKey appsRegistryKey = RetrieveCreateRegisterKey(
                                 launcherRegistryKey, Ac.Dock.AppRemover.Model.RegistyConstants.Apps, createIfNotExist, ref errorMessage);
                             if(appsRegistryKey != null)
                             {
 
-                                RegistryKey revitVersionRegistryKey = RetrieveCreateRegisterKey(
+                                using RegistryKey revitVersionRegistryKey = RetrieveCreateRegisterKey(
                                 appsRegistryKey, revitVersion, createIfNotExist, ref errorMessage);
                                 if(revitVersionRegistryKey != null)
                                 {

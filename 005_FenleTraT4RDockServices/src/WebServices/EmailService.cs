@@ -12,11 +12,11 @@ namespace FenleTra.T4RDock.Services.WebServices
     {
         public async Task<HttpResponseMessage> SendEmail(string url, object data)
         {
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             client.DefaultRequestHeaders.Add("RevitVersion", DockConstant.CurrentRevitVersion);
             client.DefaultRequestHeaders.Add("DockVersion", DockConstant.DockVersion);
             string postData = $"Vendor={ThemeManager.GetVendorValue()}&{data}";
-            var httpContent = new StringContent(postData, Encoding.UTF8, "application/x-www-form-urlencoded");
+            using var httpContent = new StringContent(postData, Encoding.UTF8, "application/x-www-form-urlencoded");
             HttpResponseMessage response = null;
             try
             {

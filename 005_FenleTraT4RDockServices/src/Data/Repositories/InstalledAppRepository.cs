@@ -29,7 +29,7 @@ namespace FenleTra.T4RDock.Data.Repositories
         public IEnumerable<ProductModel> GetAllProducts()
         {
             string error = "";
-            var appsKey = RegistryUtils.GetAppsRegistryKey(SettingsModel.GetRegistryHive(), AppInstallConstants.CurrentRevitVersion, false, ref error);
+            using var appsKey = RegistryUtils.GetAppsRegistryKey(SettingsModel.GetRegistryHive(), AppInstallConstants.CurrentRevitVersion, false, ref error);
             var apps = (appsKey?.GetSubKeyNames() ?? new string[0]).Select(guid => ReadApp(guid, appsKey.OpenSubKey(guid))).Where(a => !string.IsNullOrEmpty(a.Name)).ToList();
 
             var products = apps.GroupBy(a => a.BelongsToProducts.First()).Select(g => new ProductModel
@@ -77,6 +77,7 @@ namespace FenleTra.T4RDock.Data.Repositories
                 BelongsToProducts = new List<string> { string.IsNullOrEmpty(Value("ToolGroup")) ? Value("AppName") : Value("ToolGroup") },
                 BelongsToProductGroups = Value("Groups").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).ToList()
             };
+            key?.Dispose();
             if (!string.IsNullOrEmpty(app.AppConfigLocation) && !string.IsNullOrEmpty(app.AssemblyName))
                 app.AssemblyLocation = Path.Combine(app.AppConfigLocation, app.AssemblyName);
             return app;

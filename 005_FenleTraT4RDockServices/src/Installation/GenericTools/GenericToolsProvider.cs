@@ -32,7 +32,7 @@ namespace FenleTra.T4RDock.Services.Installation.GenericTools
         public void SetAddinDllData(string dllFullPath)
         {
             _dllFullPath = dllFullPath.Replace(".addin", ".dll");
-            _assemblyName = Path.GetFileName(dllFullPath);
+            _assemblyName = Path.GetFileName(_dllFullPath);
             _className = Path.GetFileNameWithoutExtension(dllFullPath);
         }
 
@@ -71,6 +71,7 @@ namespace FenleTra.T4RDock.Services.Installation.GenericTools
                     ComponentGuid = tool.ComponentGuid;
                     PackageGuid = tool.PackageGuid;
                     AddinName = tool.AddinName;
+                    Copyright = tool.Copyright;
                     RestartAfterInstallRequired = tool.RestartAfterInstallRequired;
                     LicenseNameTranslationKey = tool.LicenseNameTranslationKey;
                 }
