@@ -81,6 +81,13 @@ namespace FenleTra.T4RDock.Tests
             Assert.Equal("False", TestTools.AppKey(browser).GetValue("IsVisibleInAppWindow"));
             Assert.Equal("true", TestTools.AppKey(browser).GetValue("RevitToolbarIsVisible"));
             Assert.Equal("False", TestTools.AppKey(select).GetValue("RevitToolbarIsVisible"));
+
+            var withoutSession = TestTools.NewFolder();
+            string selectAgain = Guid.NewGuid().ToString();
+            TestTools.BuildToolMsi(Path.Combine(withoutSession, "select.msi"), "Smart Select 2021", "1.4.0", "Smart Select", selectAgain);
+            File.Copy(Path.Combine(Bin, "data", "install-options.xml"), Path.Combine(withoutSession, "install-options.xml"));
+            AppInstallerFromConfig.InstallAppsFromMsiFilesInFolder(null, withoutSession, false);
+            Assert.Equal("Smart Select", TestTools.AppKey(selectAgain).GetValue("AppName"));
         }
 
         [Fact]
@@ -108,7 +115,7 @@ namespace FenleTra.T4RDock.Tests
 
             var output = RunCustomAction("InstallToolsFromInstallerName", $"\"ORIGINALDATABASE={installer}\"");
 
-            Assert.Contains("App downloaded successfully Smart Browser", output);
+            Assert.Single(output.Split('\n'), line => line.Contains("App downloaded successfully Smart Browser"));
             Assert.Equal("Select Tools", TestTools.AppKey("a3000000-0000-4000-8000-000000000001").GetValue("ToolGroup"));
             Assert.Equal("T4R Apps", TestTools.AppKey("a3000000-0000-4000-8000-000000000002").GetValue("Groups"));
             Assert.Equal("Curtain Walls", TestTools.AppKey("a2000000-0000-4000-8000-000000000003").GetValue("ToolGroup"));

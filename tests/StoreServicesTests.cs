@@ -15,6 +15,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -161,7 +164,7 @@ namespace FenleTra.T4RDock.Tests
         }
 
         [Fact]
-        public void S6_ConnectionCheck_WithTheServerUpAndDown()
+        public void S6_ConnectionCheck_WithTheServerUpAndDown_AndThroughAProxy()
         {
             InternetConnectionService.WasChecked = false;
             Assert.True(InternetConnectionService.ServerConnectionAvailable());
@@ -170,6 +173,40 @@ namespace FenleTra.T4RDock.Tests
             InternetConnectionService.WasChecked = false;
             Assert.False(InternetConnectionService.ServerConnectionAvailable());
             _store.Server.Start();
+
+            var proxy = new TcpListener(IPAddress.Loopback, 0);
+            proxy.Start();
+            var requested = new List<string>();
+            Task.Run(() =>
+            {
+                while (true)
+                {
+                    using (var client = proxy.AcceptTcpClient())
+                    {
+                        var reader = new StreamReader(client.GetStream());
+                        requested.Add(reader.ReadLine());
+                        while (reader.ReadLine() != "") { }
+                        var answer = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 0\r\nConnection: close\r\n\r\n");
+                        client.GetStream().Write(answer, 0, answer.Length);
+                    }
+                }
+            });
+            var (defaultProxy, sourceUrl) = (WebRequest.DefaultWebProxy, AppStoreSourceProvider.SourceUrl);
+            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)proxy.LocalEndpoint).Port);
+            AppStoreSourceProvider.SourceUrl = "http://store.invalid/public/products";
+            try
+            {
+                InternetConnectionService.WasChecked = false;
+                Assert.True(AppStoreSourceProvider.ServerConnectionAvailable());
+                Assert.True(InternetConnectionService.ServerConnectionAvailable());
+                Assert.Equal("GET http://store.invalid/public/products HTTP/1.1", requested.First());
+            }
+            finally
+            {
+                (WebRequest.DefaultWebProxy, AppStoreSourceProvider.SourceUrl) = (defaultProxy, sourceUrl);
+                proxy.Stop();
+                InternetConnectionService.WasChecked = false;
+            }
         }
 
         [Fact]

@@ -45,7 +45,10 @@ namespace FenleTra.T4RDock.Services
                             webClient.Headers.Add("DockVersion", DockConstant.DockVersion);
                             try
                             {
-                                webClient.Proxy = null;
+                                if (!FenleTra.MsiAppInstaller.Models.AppStoreSourceProvider.UseDefaultProxy)
+                                {
+                                    webClient.Proxy = null;
+                                }
                                 var url = FenleTra.MsiAppInstaller.Models.AppStoreSourceProvider.SourceUrl;
 
                                 using (var stream = webClient.OpenRead(url))

@@ -42,7 +42,7 @@ namespace Microsoft.Deployment.WindowsInstaller
         public void Dispose() { }
     }
 
-    public class View
+    public class View : IDisposable
     {
         private readonly Database _database;
         private readonly string[] _columns;
@@ -67,5 +67,7 @@ namespace Microsoft.Deployment.WindowsInstaller
         }
 
         public Record Fetch() => _rows != null && _rows.Count > 0 ? _rows.Dequeue() : null;
+
+        public void Dispose() { }
     }
 }

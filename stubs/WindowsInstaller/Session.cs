@@ -53,7 +53,7 @@ namespace Microsoft.Deployment.WindowsInstaller
         }
     }
 
-    public class Record
+    public class Record : IDisposable
     {
         private readonly object[] _fields;
 
@@ -70,6 +70,8 @@ namespace Microsoft.Deployment.WindowsInstaller
         public string GetString(int field) => _fields[field]?.ToString() ?? "";
 
         public override string ToString() => string.Join(" | ", _fields.Skip(1));
+
+        public void Dispose() { }
     }
 
     [AttributeUsage(AttributeTargets.Method)]

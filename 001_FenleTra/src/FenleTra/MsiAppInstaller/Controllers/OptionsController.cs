@@ -167,23 +167,23 @@ namespace FenleTra.MsiAppInstaller.Controllers
         {
             try
             {
-                var BaseKey = GetBaseRegisterKey(registryHive);
+                using var BaseKey = GetBaseRegisterKey(registryHive);
 
                 if (BaseKey != null)
                 {
-                    var SoftwareKey = RetrieveCreateRegisterKey(BaseKey, RegistyConstants.Software, writable, session);
+                    using var SoftwareKey = RetrieveCreateRegisterKey(BaseKey, RegistyConstants.Software, writable, session);
 
                     if (SoftwareKey != null)
                     {
-                        var VendorKey = RetrieveCreateRegisterKey(SoftwareKey, RegistyConstants.Owner, writable, session);
+                        using var VendorKey = RetrieveCreateRegisterKey(SoftwareKey, RegistyConstants.Owner, writable, session);
 
                         if (VendorKey != null)
                         {
-                            var DockKey = RetrieveCreateRegisterKey(VendorKey, RegistyConstants.LauncherName, writable, session);
+                            using var DockKey = RetrieveCreateRegisterKey(VendorKey, RegistyConstants.LauncherName, writable, session);
 
                             if (DockKey != null)
                             {
-                                var revitVersionKey = RetrieveCreateRegisterKey(DockKey, AppInstallConstants.CurrentRevitVersion, writable, session);
+                                using var revitVersionKey = RetrieveCreateRegisterKey(DockKey, AppInstallConstants.CurrentRevitVersion, writable, session);
                                 if (revitVersionKey != null)
                                 {
                                     return RetrieveCreateRegisterKey(revitVersionKey, "Dock", writable, session);

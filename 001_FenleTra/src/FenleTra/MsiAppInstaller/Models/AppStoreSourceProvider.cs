@@ -39,7 +39,10 @@ namespace FenleTra.MsiAppInstaller.Models
             {
                 using (var webclient = new System.Net.WebClient())
                 {
-                    webclient.Proxy = null;
+                    if (!UseDefaultProxy)
+                    {
+                        webclient.Proxy = null;
+                    }
                     using (var stream = webclient.OpenRead(AppStoreSourceProvider.SourceUrl))
                     {
                         result = true;

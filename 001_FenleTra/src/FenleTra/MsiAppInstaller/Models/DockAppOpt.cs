@@ -39,11 +39,11 @@ namespace FenleTra.MsiAppInstaller.Models
 					RegisterAppToRegistryController.SetVisibleInFavoritesAndRibbonMenu(session, VisibleToolsInFavorites, VisibleToolsInRevitRibbonMenu);
 				} catch (Exception ex) {
 					if (!VisibleToolsInFavorites.IsNullOrEmptyIList() && !VisibleToolsInRevitRibbonMenu.IsNullOrEmptyIList()) {
-						session.Log($"TOOlS4BIM DOCK : Setting apps visibility in 'Favorite Tools' and 'Revit ribbon menu' error message:\n{ex.Message}.\nStack trace:\n{ex.StackTrace}");
+						session?.Log($"TOOlS4BIM DOCK : Setting apps visibility in 'Favorite Tools' and 'Revit ribbon menu' error message:\n{ex.Message}.\nStack trace:\n{ex.StackTrace}");
 					} else if (!VisibleToolsInFavorites.IsNullOrEmptyIList()) {
-						session.Log($"TOOlS4BIM DOCK : Setting apps visibility in 'Favorite Tools' error message:\n{ex.Message}.\nStack trace:\n{ex.StackTrace}");
+						session?.Log($"TOOlS4BIM DOCK : Setting apps visibility in 'Favorite Tools' error message:\n{ex.Message}.\nStack trace:\n{ex.StackTrace}");
 					} else if (!VisibleToolsInRevitRibbonMenu.IsNullOrEmptyIList()) {
-						session.Log($"TOOlS4BIM DOCK : Setting apps visibility in 'FRevit ribbon menu' error message:\n{ex.Message}.\nStack trace:\n{ex.StackTrace}");
+						session?.Log($"TOOlS4BIM DOCK : Setting apps visibility in 'FRevit ribbon menu' error message:\n{ex.Message}.\nStack trace:\n{ex.StackTrace}");
 					}
 				}
 			}
@@ -59,25 +59,25 @@ namespace FenleTra.MsiAppInstaller.Models
 								if (tool != null && !string.IsNullOrEmpty(tool.File)) {
 									string toolDir = "";
 									try {
-										session.Log($"TOOlS4BIM DOCK : Reading File - {tool.File}");
+										session?.Log($"TOOlS4BIM DOCK : Reading File - {tool.File}");
 										if (!File.Exists(tool.File) && !string.IsNullOrWhiteSpace(configDirectory)) {
 											toolDir = Path.Combine(configDirectory, tool.File);
 											if (File.Exists(toolDir)) {
-												session.Log($"TOOlS4BIM DOCK : Adding File - {toolDir} for install");
+												session?.Log($"TOOlS4BIM DOCK : Adding File - {toolDir} for install");
 												tool.FinalLocation = toolDir;
 												tool.BelongsToProductGroups.Add(productGroup.Name);
 												tool.BelongsToProducts.Add(product.Name);
 												appsToInstall.Add(tool);
 											}
 										} else if (File.Exists(tool.File)) {
-											session.Log($"TOOlS4BIM DOCK : Adding File - {tool.File} for install");
+											session?.Log($"TOOlS4BIM DOCK : Adding File - {tool.File} for install");
 											tool.FinalLocation = tool.File;
 											tool.BelongsToProductGroups.Add(productGroup.Name);
 											tool.BelongsToProducts.Add(product.Name);
 											appsToInstall.Add(tool);
 										}
 									} catch (Exception ex) {
-										session.Log($"ERROR TOOlS4BIM DOCK : Additional app read error message:\n{ex.Message}.\nStack trace:\n{ex.StackTrace}");
+										session?.Log($"ERROR TOOlS4BIM DOCK : Additional app read error message:\n{ex.Message}.\nStack trace:\n{ex.StackTrace}");
 									}
 								}
 							}
@@ -87,7 +87,7 @@ namespace FenleTra.MsiAppInstaller.Models
 						AppInstallerFromConfig.InstallApps(SettingsModel.InstallAppsInProgramData | installInProgramData, appsToInstall, new RegistryController(), session);
 					}
 				} catch (Exception ex) {
-					session.Log($"ERROR TOOlS4BIM DOCK : Installing additional apps error message:\n{ex.Message}.\nStack trace:\n{ex.StackTrace}");
+					session?.Log($"ERROR TOOlS4BIM DOCK : Installing additional apps error message:\n{ex.Message}.\nStack trace:\n{ex.StackTrace}");
 				}
 			}
 		}

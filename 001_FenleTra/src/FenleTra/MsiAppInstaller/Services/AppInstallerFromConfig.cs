@@ -165,7 +165,7 @@ namespace FenleTra.MsiAppInstaller.Services
                 if (!CollectionUtils.IsNullOrEmptyIList(allMsiApps))
                 {
 
-                    var p = new Process();
+                    using var p = new Process();
                     p.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                     p.StartInfo.FileName = ConstantsModel.InstallFolder.LocalPath + "FenleTra.MsiExtractor.exe";
                     session?.Log(string.Format("ZalbeTro DOCK : Starting extraction process with arguments\n {0}", args));
@@ -238,7 +238,7 @@ namespace FenleTra.MsiAppInstaller.Services
                                                         appModel.AppShortName = appDesc.AppShortName;
 
                                                         appModel.AppConfigLocation = appDesc.AppLocation;
-                                                        session.Log("ZalbeTro DOCK : " + appModel.AppConfigLocation);
+                                                        session?.Log("ZalbeTro DOCK : " + appModel.AppConfigLocation);
 
                                                         appModel.BelongsToProducts = app.Item1.BelongsToProducts;
                                                         appModel.BelongsToProductGroups = app.Item1.BelongsToProductGroups;
@@ -246,7 +246,7 @@ namespace FenleTra.MsiAppInstaller.Services
                                                         appModel.VersionHash = app.Item1.VersionHash;
 
                                                         appModel.AssemblyName = appDesc.AssemblyName;
-                                                        session.Log("ZalbeTro DOCK : " + appModel.AssemblyName);
+                                                        session?.Log("ZalbeTro DOCK : " + appModel.AssemblyName);
 
                                                         appModel.Description = appDesc.Description;
                                                         appModel.HelpUrl = appDesc.HelpUrl;
@@ -352,10 +352,10 @@ namespace FenleTra.MsiAppInstaller.Services
                     {
                         string sql = "SELECT Value FROM Property WHERE Property=?";
 
-                        View view = db.OpenView(sql);
+                        using View view = db.OpenView(sql);
                         view.Execute(new Record(propertyName));
 
-                        Record rec = view.Fetch();
+                        using Record rec = view.Fetch();
 
                         if (rec != null) productVersion = rec.GetString(1);
                     }
@@ -469,6 +469,7 @@ namespace FenleTra.MsiAppInstaller.Services
                                 {
                                     session.Log("ZalbeTro DOCK : Apps download start");
                                     DownloadAndInstallApps(appsToDownload, session);
+                                    appsToDownload.Clear();
                                     continue;
                                 }
                             }
@@ -554,8 +555,9 @@ namespace FenleTra.MsiAppInstaller.Services
                                         downloadedApps.Add(downloadedApp);
                                     }
                                 }
-                                catch
+                                catch (Exception ex)
                                 {
+                                    session?.Log(string.Format("ERROR ZalbeTro DOCK : App download error message:\n{0}.\nStack trace:\n{1}", ex.Message, ex.StackTrace));
                                     continue;
                                 }
                             }
@@ -700,7 +702,7 @@ namespace FenleTra.MsiAppInstaller.Services
             record[1] = "App download status";
             record[2] = status;
             record[3] = "Incrementing";
-            session.Message(installMessageEnum, record);
+            session?.Message(installMessageEnum, record);
         }
 
         public static void ResetProgressBar(Session session, int totalStatements)
@@ -709,7 +711,7 @@ namespace FenleTra.MsiAppInstaller.Services
             record[1] = 0;
             record[2] = totalStatements;
             record[3] = 0;
-            session.Message(InstallMessage.Progress, record);
+            session?.Message(InstallMessage.Progress, record);
         }
 
         public static void IncrementProgressBar(Session session, int progressPercentage)
@@ -718,7 +720,7 @@ namespace FenleTra.MsiAppInstaller.Services
             record[1] = 2;
             record[2] = progressPercentage;
             record[3] = 0;
-            session.Message(InstallMessage.Progress, record);
+            session?.Message(InstallMessage.Progress, record);
         }
         #endregion
     }

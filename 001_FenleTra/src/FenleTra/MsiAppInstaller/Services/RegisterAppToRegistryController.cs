@@ -54,18 +54,18 @@ namespace FenleTra.MsiAppInstaller.Services
         private void CreateUpdateAppRegistryValues(SmartRevitAppBase app)
         {
             string appKey = "";
-            RegistryKey baseRegKey = RegistryUtils.GetBaseRegisterKey(SettingsModel.GetRegistryHive());
+            using RegistryKey baseRegKey = RegistryUtils.GetBaseRegisterKey(SettingsModel.GetRegistryHive());
             try
             {
                 session?.Log($"TOOlS4BIM DOCK : Registering app {app.AppName} in {baseRegKey.Name}");
             }
             catch { }
-            RegistryKey softwareReg = RegistryUtils.RetrieveCreateRegisterKey(baseRegKey, RegistyConstants.Software, true, ref appKey);
-            RegistryKey ownerKey = RegistryUtils.RetrieveCreateRegisterKey(softwareReg, RegistyConstants.Owner, true, ref appKey);
-            RegistryKey launcherReg = RegistryUtils.RetrieveCreateRegisterKey(ownerKey, RegistyConstants.LauncherName, true, ref appKey);
-            RegistryKey appsReg = RegistryUtils.RetrieveCreateRegisterKey(launcherReg, RegistyConstants.Apps, true, ref appKey);
-            RegistryKey versionReg = RegistryUtils.RetrieveCreateRegisterKey(appsReg, app.RevitVersion, true, ref appKey);
-            RegistryKey keyReg = RegistryUtils.RetrieveCreateRegisterKey(versionReg, app.AppGUID.ToString(), true, ref appKey);
+            using RegistryKey softwareReg = RegistryUtils.RetrieveCreateRegisterKey(baseRegKey, RegistyConstants.Software, true, ref appKey);
+            using RegistryKey ownerKey = RegistryUtils.RetrieveCreateRegisterKey(softwareReg, RegistyConstants.Owner, true, ref appKey);
+            using RegistryKey launcherReg = RegistryUtils.RetrieveCreateRegisterKey(ownerKey, RegistyConstants.LauncherName, true, ref appKey);
+            using RegistryKey appsReg = RegistryUtils.RetrieveCreateRegisterKey(launcherReg, RegistyConstants.Apps, true, ref appKey);
+            using RegistryKey versionReg = RegistryUtils.RetrieveCreateRegisterKey(appsReg, app.RevitVersion, true, ref appKey);
+            using RegistryKey keyReg = RegistryUtils.RetrieveCreateRegisterKey(versionReg, app.AppGUID.ToString(), true, ref appKey);
             UpdateAppRegistryKeyValues(keyReg, app);
         }
 
@@ -107,8 +107,8 @@ namespace FenleTra.MsiAppInstaller.Services
         {
             try
             {
-                RegistryKey baseRegKey = RegistryUtils.GetBaseRegisterKey(SettingsModel.GetRegistryHive());
-                RegistryKey pathKeys = baseRegKey.OpenSubKey(RegistyConstants.PathToKeys);
+                using RegistryKey baseRegKey = RegistryUtils.GetBaseRegisterKey(SettingsModel.GetRegistryHive());
+                using RegistryKey pathKeys = baseRegKey.OpenSubKey(RegistyConstants.PathToKeys);
                 if (pathKeys != null)
                 {
                     var appKeys = pathKeys.GetSubKeyNames();
@@ -118,7 +118,7 @@ namespace FenleTra.MsiAppInstaller.Services
                         {
                             try
                             {
-                                var appKey = pathKeys.OpenSubKey(keyName, true);
+                                using var appKey = pathKeys.OpenSubKey(keyName, true);
                                 var appName = RegistryUtils.RetrieveRegisterValue(appKey, "AppName");
                                 if (!String.IsNullOrWhiteSpace(appName))
                                 {
