@@ -829,7 +829,7 @@ namespace FenleTra.T4RDock.UI.ViewModels
                     {
                         List<AppModel> installedApps = _appInstaller.InstallMultipleProductUpdates(products);
 
-                        if (installedApps != null && installedApps.All(a => downloadedApps.Any(t => a.Guid == t.Guid) && downloadedApps.All(c => installedApps.Any(f => f.Guid == c.Guid))))
+                        if (installedApps != null && installedApps.All(a => downloadedApps.Any(t => a.Guid == t.Guid)) && downloadedApps.All(c => installedApps.Any(f => f.Guid == c.Guid)))
                         {
                             result = true;
                         }
@@ -1029,8 +1029,10 @@ namespace FenleTra.T4RDock.UI.ViewModels
 
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                LoggerInternal.WriteLine(ex, LoggerInternal.LogMode.ErrorLog);
+                ModalContentModel = ModalContentUtilities.ShowMessage(string.Format(MuiHelper.TranslateText("messageUnexpectedError", "Unexpected error occurred:\n{0}"), ex.Message));
             }
         }
 
@@ -1530,7 +1532,7 @@ namespace FenleTra.T4RDock.UI.ViewModels
             _allAppsRepository.Reload();
             _appsViewModel.LoadAllAppsView();
 
-            NeedsUpdate = _appsViewModel.AllProducts.Any(a => a.NeedsUpdate() || _dockUpdateController.DockUpdateAvailable);
+            NeedsUpdate = _appsViewModel.AllProducts.Any(a => a.NeedsUpdate()) || _dockUpdateController.DockUpdateAvailable;
             _recentProductsViewModel = new RecentProductsViewModel(_eventAggregator, _appsViewModel, _recentlyUsedAppsOrderProvider, _activationViewModel);
         }
 

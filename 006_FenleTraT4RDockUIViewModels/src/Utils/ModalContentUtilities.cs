@@ -64,7 +64,7 @@ namespace FenleTra.T4RDock.UI.Utils
         public static ModalContentViewModel ShowDownloadProgressBar()
         {
             var model = Create(ModalContentType.DownloadProgress);
-            _eventAggregator.GetEvent<DownloadProgressChangedEvent>().Subscribe(args => model.Progress = args.Value);
+            _eventAggregator.GetEvent<DownloadProgressChangedEvent>().Subscribe(args => model.Progress = args.Value, keepSubscriberReferenceAlive: true);
             return model;
         }
     }
