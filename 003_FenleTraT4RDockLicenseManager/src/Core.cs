@@ -1,6 +1,7 @@
 using System;
 using Ac.Revit.Menu;
 using FenleTra.T4RDock.LicenseManager.View;
+using FenleTra.T4RDock.Services.Logger;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 
@@ -66,6 +67,7 @@ namespace FenleTra.T4RDock.LicenseManager
             }
             catch (Exception e)
             {
+                LoggerInternal.WriteLine("License manager window failure.", e, LoggerInternal.LogMode.ErrorLog);
                 return Result.Cancelled;
             }
         }
