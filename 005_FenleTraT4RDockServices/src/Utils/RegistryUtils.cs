@@ -67,22 +67,22 @@ namespace FenleTra.T4RDock.Services.Utils
         }
         public static RegistryKey GetAppsRegistryKey(RegistryHive registryHive, string revitVersion, bool createIfNotExist, ref string errorMessage)
         {
-            RegistryKey baseKey = GetBaseRegisterKey(registryHive);
+            using RegistryKey baseKey = GetBaseRegisterKey(registryHive);
             if (baseKey != null)
             {
-                RegistryKey softwareRegistryKey = RegistryUtils.RetrieveCreateRegisterKey(
+                using RegistryKey softwareRegistryKey = RegistryUtils.RetrieveCreateRegisterKey(
                         baseKey, Ac.Dock.AppRemover.Model.RegistyConstants.Software, createIfNotExist, ref errorMessage);
                 if (softwareRegistryKey != null)
                 {
-                    RegistryKey ownerRegistryKey = RegistryUtils.RetrieveCreateRegisterKey(
+                    using RegistryKey ownerRegistryKey = RegistryUtils.RetrieveCreateRegisterKey(
                         softwareRegistryKey, Ac.Dock.AppRemover.Model.RegistyConstants.Owner, createIfNotExist, ref errorMessage);
                     if (ownerRegistryKey != null)
                     {
-                        RegistryKey launcherRegistryKey = RegistryUtils.RetrieveCreateRegisterKey(
+                        using RegistryKey launcherRegistryKey = RegistryUtils.RetrieveCreateRegisterKey(
                             ownerRegistryKey, Ac.Dock.AppRemover.Model.RegistyConstants.LauncherName, createIfNotExist, ref errorMessage);
                         if (launcherRegistryKey != null)
                         {
-                            RegistryKey appsRegistryKey = RegistryUtils.RetrieveCreateRegisterKey(
+                            using RegistryKey appsRegistryKey = RegistryUtils.RetrieveCreateRegisterKey(
                                 launcherRegistryKey, Ac.Dock.AppRemover.Model.RegistyConstants.Apps, createIfNotExist, ref errorMessage);
                             if (appsRegistryKey != null)
                             {
