@@ -65,7 +65,7 @@ namespace FenleTra.T4RDock.LicenseManager.View
 
             CloseModalWindowCommand = new Models.BaseClasses.RelayCommand(CloseModalWindow);
 
-            _eventAggregator.GetEvent<StartActivationEvent>().Subscribe(async () => { await ActivateAppsAcync(); });
+            _eventAggregator.GetEvent<StartActivationEvent>().Subscribe(async () => { await ActivateAppsAsync(); });
             _eventAggregator.GetEvent<ErrorOccuredEvent>().Subscribe(ShowErrorMessage);
             _eventAggregator.GetEvent<DeactivateEvent>().Subscribe(async () => { await DeactivateLicensesAsync(); });
 
@@ -99,7 +99,7 @@ namespace FenleTra.T4RDock.LicenseManager.View
             ModalContentVisible = true;
         }
 
-        private async Task ActivateAppsAcync()
+        private async Task ActivateAppsAsync()
         {
             ShowAwaitingProgress();
             var activatingResult = await _activationViewModel.ActivateAppsAsync();
@@ -110,8 +110,7 @@ namespace FenleTra.T4RDock.LicenseManager.View
         {
             if (!InternetConnectionService.ServerConnectionAvailable())
             {
-                var msg = ("Internet connection is required for license deactivation.");
-                ShowMessage(msg);
+                ShowMessage("Internet connection is required for license deactivation.");
 
                 return;
             }
