@@ -1,4 +1,4 @@
-namespace FenleTra.T4RDock.Mui.Resources.FenleTra.T4RDock.Mui {
+namespace FenleTra.T4RDock.Mui.Resources {
     using System;
     
     
@@ -12,14 +12,14 @@ namespace FenleTra.T4RDock.Mui.Resources.FenleTra.T4RDock.Mui {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "16.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
-    public class Ac_T4RDock_Mui_MuiResource {
+    public class MuiResource {
         
         private static global::System.Resources.ResourceManager resourceMan;
         
         private static global::System.Globalization.CultureInfo resourceCulture;
         
         [global::System.Diagnostics.CodeAnalysis.SuppressMessageAttribute("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")]
-        internal Ac_T4RDock_Mui_MuiResource() {
+        internal MuiResource() {
         }
         
         /// <summary>
@@ -29,7 +29,7 @@ namespace FenleTra.T4RDock.Mui.Resources.FenleTra.T4RDock.Mui {
         public static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("FenleTra.T4RDock.Mui.Resources.FenleTra.T4RDock.Mui.FenleTra.T4RDock.Mui.MuiResource", typeof(Ac_T4RDock_Mui_MuiResource).Assembly);
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("FenleTra.T4RDock.Mui.Resources.MuiResource", typeof(MuiResource).Assembly);
                     resourceMan = temp;
                 }
                 return resourceMan;
