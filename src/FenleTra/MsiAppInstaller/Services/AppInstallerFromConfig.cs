@@ -342,7 +342,7 @@ namespace FenleTra.MsiAppInstaller.Services
 
         public static string GetPropertyFromMSI(string fullPathtoMSi, string propertyName)
         {
-            var productVersion = ".";
+            var propertyValue = ".";
 
             try
             {
@@ -357,13 +357,13 @@ namespace FenleTra.MsiAppInstaller.Services
 
                         using Record rec = view.Fetch();
 
-                        if (rec != null) productVersion = rec.GetString(1);
+                        if (rec != null) propertyValue = rec.GetString(1);
                     }
                 }
             }
             catch { }
 
-            return productVersion;
+            return propertyValue;
         }
 
         public static void InstallAppsFromMsiFileName(Session session, string msiName)
