@@ -46,7 +46,7 @@ namespace FenleTra.MsiAppInstaller
         /// <summary>
         /// Whether the app was marked to be uninstalled now.
         /// </summary>
-        public bool UninstallApp(AppModel app)
+        public bool IsAppSetForUninstall(AppModel app)
         {
             return RegistryUtils.RetrieveRegisterValue(GetAppRegistryKey(app), UninstallOnNextStart) == true.ToString();
         }

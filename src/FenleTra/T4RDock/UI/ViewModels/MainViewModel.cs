@@ -868,7 +868,7 @@ namespace FenleTra.T4RDock.UI.ViewModels
 
                 foreach (var app in _installedAppRepo.GetAllProducts().SelectMany(f => f.Features).Distinct())
                 {
-                    if (_registryController.UninstallApp(app))
+                    if (_registryController.IsAppSetForUninstall(app))
                     {
                         controller.UninstallApp(app.Guid);
                     }
