@@ -650,7 +650,7 @@ namespace FenleTra.MsiAppInstaller.Services
             }
         }
 
-        public static FenleTra.Dock.Api.Model.Apps.AppDescription DownloadAppSync1(FenleTra.Dock.Api.Model.Apps.AppDescription app
+        public static FenleTra.Dock.Api.Model.Apps.AppDescription DownloadAppSync(FenleTra.Dock.Api.Model.Apps.AppDescription app
        , string tempFolder)
         {
             using (var wc = new System.Net.WebClient())
