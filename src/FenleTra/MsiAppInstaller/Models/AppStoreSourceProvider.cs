@@ -192,8 +192,7 @@ namespace FenleTra.MsiAppInstaller.Models
             {
                 string jsonString = wc.DownloadString(url);
                 //Convert JSON String to Object
-                AppStoreSource appStoreSource = JsonConvert.DeserializeObject<AppStoreSource>(jsonString);
-                return appStoreSource;
+                return JsonConvert.DeserializeObject<AppStoreSource>(jsonString);
             }
         }
     }
