@@ -409,7 +409,7 @@ namespace FenleTra.T4RDock.UI.ViewModels
                         {
                             foreach (var activatedAppShortName in newActivatedAppShortNames)
                             {
-                                List<AppModel> apps = ((IAppRepository)_allAppsRepository).AllProducts.GetAppsByAppShortNames(new List<string>() { activatedAppShortName });
+                                List<AppModel> apps = _allAppsRepository.AllProducts.GetAppsByAppShortNames(new List<string>() { activatedAppShortName });
 
                                 if (apps != null && apps.Count > 0)
                                 {
@@ -424,7 +424,7 @@ namespace FenleTra.T4RDock.UI.ViewModels
                         }
 
                         //add the apps that are not in the repo to the notifier that they have been activated
-                        List<string> activatedAppsNotInRepo = newActivatedAppShortNames.FindAll(f => !((IAppRepository)_allAppsRepository).AllProducts.GetSingleApps(false).Any(a => a.AppShortNameInternal == f.ToLower()));
+                        List<string> activatedAppsNotInRepo = newActivatedAppShortNames.FindAll(f => !_allAppsRepository.AllProducts.GetSingleApps(false).Any(a => a.AppShortNameInternal == f.ToLower()));
 
                         #endregion
 
@@ -541,7 +541,7 @@ namespace FenleTra.T4RDock.UI.ViewModels
         private async Task DownloadAndInstallSingleProductAsync(DownloadAndInstallSingleProductEventArgs args)
         {
             ProductModel product = _appsViewModel.GetProductByName(args.ProductGuid, args.ProductName);
-            ProductModel productGroup = ((IAppRepository)_allAppsRepository).AllProducts.GetProductsByAppShortNames(product.Features.Select(s => s.AppShortName), false).FirstOrDefault();
+            ProductModel productGroup = _allAppsRepository.AllProducts.GetProductsByAppShortNames(product.Features.Select(s => s.AppShortName), false).FirstOrDefault();
 
             if (productGroup == null && args.ProductGroup != null)
             {
