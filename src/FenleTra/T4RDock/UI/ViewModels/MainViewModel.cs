@@ -229,8 +229,7 @@ namespace FenleTra.T4RDock.UI.ViewModels
                 else
                 {
 
-                    string messageLoading = MuiHelper.TranslateText("messageLoadingPleaseWait", "Loading, please wait...");
-                    ShowProgress(messageLoading);
+                    ShowProgress(MuiHelper.TranslateText("messageLoadingPleaseWait", "Loading, please wait..."));
                 }
 
                 LoadCurrentViewModel();
@@ -353,8 +352,6 @@ namespace FenleTra.T4RDock.UI.ViewModels
 
                 if (CurrentViewModel is ProductDetailViewModel)
                 {
-                    ProductModel currentProduct = (CurrentViewModel as ProductDetailViewModel).CurrentProduct;
-
                      _eventAggregator.GetEvent<ShowHelpForProductEvent>().Publish(new ShowHelpForProductEventArgs() { ProductNameList = productNames, ActiveLicenses = activeLicenses });
                 }
                 else
@@ -972,12 +969,11 @@ namespace FenleTra.T4RDock.UI.ViewModels
                                 {
                                     if (app.IsInstalled())
                                     {
-                                        var currApp = app;
-                                        UninstallApp(currApp, product);
+                                        UninstallApp(app, product);
 
                                         if (!appsForUninstall.Any(c => c.Guid == app.Guid))
                                         {
-                                            appsForUninstall.Add(currApp);
+                                            appsForUninstall.Add(app);
                                         }
                                     }
                                 }
@@ -1236,9 +1232,7 @@ namespace FenleTra.T4RDock.UI.ViewModels
         {
             ProductModel smartBrowserProduct = _appsViewModel.GetProductByName("3B702C08-EC53-4BCF-B579-119BFDF44B93", "Smart Browser Freelance");
 
-            var productViewModel = new ProductDetailViewModel(null, smartBrowserProduct, null, _installedAppRepo, _eventAggregator, _revitEventsController, _activationViewModel, _revitToolbarController, _recentProductsViewModel, _dockLoadingSettingsProvider);
-
-            CurrentViewModel = productViewModel;
+            CurrentViewModel = new ProductDetailViewModel(null, smartBrowserProduct, null, _installedAppRepo, _eventAggregator, _revitEventsController, _activationViewModel, _revitToolbarController, _recentProductsViewModel, _dockLoadingSettingsProvider);
         }
 
         private void OpenProductInfoWindow(OpenProductDetailsFromActivationEventArgs obj)
