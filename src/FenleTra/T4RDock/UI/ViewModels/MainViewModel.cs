@@ -626,11 +626,11 @@ namespace FenleTra.T4RDock.UI.ViewModels
                             message = string.Format(MuiHelper.TranslateText("messageSucessfullyInstalled", "{0} was sucessfully installed."), product.Name);
                             ModalContentModel = ModalContentUtilities.ShowMessage(message);
 
-                            ProductModel product2 = _appsViewModel.GetProductByName(product.Guid, product.Name);
+                            ProductModel reloadedProduct = _appsViewModel.GetProductByName(product.Guid, product.Name);
 
                             CurrentViewModel = _appsViewModel;
 
-                            foreach (AppModel app in product2.Features)
+                            foreach (AppModel app in reloadedProduct.Features)
                             {
                                 app.RecentlyInstalled = true;
 
@@ -681,11 +681,11 @@ namespace FenleTra.T4RDock.UI.ViewModels
 
                     ReloadAllProducts();
 
-                    ProductModel product2 = _appsViewModel.GetProductByName(product.Guid, product.Name);
+                    ProductModel reloadedProduct = _appsViewModel.GetProductByName(product.Guid, product.Name);
 
                     try
                     {
-                        CurrentViewModel = new ProductDetailViewModel(null, product2, null, _installedAppRepo, _eventAggregator, _revitEventsController, _activationViewModel, _revitToolbarController, _recentProductsViewModel, null);
+                        CurrentViewModel = new ProductDetailViewModel(null, reloadedProduct, null, _installedAppRepo, _eventAggregator, _revitEventsController, _activationViewModel, _revitToolbarController, _recentProductsViewModel, null);
                     }
                     catch (Exception)
                     {
