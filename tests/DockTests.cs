@@ -173,6 +173,7 @@ namespace FenleTra.T4RDock.Tests
                 _events.GetEvent<StartUpdateEvent>().Publish(new StartUpdateEventArgs { ProductToUpdate = Product("Curtain Walls") });
                 Assert.Equal("Sucessfully installed", Message());
                 Assert.Contains(Path.Combine("Curtain Walls", "21.2.0"), (string)TestTools.AppKey(Walls).GetValue("AppConfiguration"));
+                WaitFor(() => _main.CurrentViewModel is ProductDetailViewModel);
 
                 _events.GetEvent<StartUpdateEvent>().Publish(new StartUpdateEventArgs { ProductsToUpdate = new List<ProductModel> { Product("Select Tools"), Product("Curtain Walls") } });
                 Assert.StartsWith("Successfully updated app", Message());
