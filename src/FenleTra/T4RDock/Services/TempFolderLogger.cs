@@ -5,7 +5,7 @@ using System.IO;
 
 namespace FenleTra.T4RDock.Services
 {
-    public static class LoggerTmp1
+    public static class TempFolderLogger
     {
         static string filePath = InputOutputUtils.GetTemporaryPath() + @"DockLog.xml";
 
