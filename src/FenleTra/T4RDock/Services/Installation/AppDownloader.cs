@@ -35,8 +35,7 @@ namespace FenleTra.T4RDock.Services.Installation
 
         public async Task<List<AppModel>> DownloadSingleProduct(ProductModel product, bool isAutoInstall)
         {
-            var result = await DownloadMultipleProducts(new List<ProductModel> { product }, isAutoInstall);
-            return result;
+            return await DownloadMultipleProducts(new List<ProductModel> { product }, isAutoInstall);
         }
 
         public async Task<List<AppModel>> DownloadMultipleProducts(List<ProductModel> products, bool isAutoInstall)

@@ -713,8 +713,7 @@ namespace FenleTra.T4RDock.Services.Installation
                                     dict.Add(reader.Name, reader.ReadString());
 
                             var assemblyLocation = dict["Assembly"]; // --> AppName\2023\AppName.dll
-                            string passTest = assemblyLocation[2..];
-                            assemblyLocation = passTest; // --> 2023\AppName.dll
+                            assemblyLocation = assemblyLocation[2..]; // --> 2023\AppName.dll
 
                             addInRevitAssemblyDllPath = Path.Combine(Path.GetDirectoryName(addinPath), assemblyLocation);// MasterPath/AppName/2023/AppName.dll
                             appDirectory = Path.GetDirectoryName(addInRevitAssemblyDllPath);

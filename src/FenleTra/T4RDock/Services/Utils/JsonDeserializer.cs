@@ -19,8 +19,7 @@ namespace FenleTra.T4RDock.Services.Utils
                 string jsonString = System.Text.Encoding.UTF8.GetString(downloadedData);
                 try
                 {
-                    T obj = JsonConvert.DeserializeObject<T>(jsonString);
-                    return obj;
+                    return JsonConvert.DeserializeObject<T>(jsonString);
                 }
                 catch (Exception ex)
                 {
@@ -33,23 +32,20 @@ namespace FenleTra.T4RDock.Services.Utils
         public static List<T> DeserializeJsonFromPathList(string path)
         {
             string json = File.ReadAllText(path);
-            var obj = JsonConvert.DeserializeObject<List<T>>(json);
-            return obj;
+            return JsonConvert.DeserializeObject<List<T>>(json);
         }
         public static T DeserializeJsonFromPath(string path)
         {
             string json = File.ReadAllText(path);
 
 
-            var obj = JsonConvert.DeserializeObject<T>(json);
-            return obj;
+            return JsonConvert.DeserializeObject<T>(json);
         }
         public static T DeserializeJson(string json)
         {
             try
             {
-                var obj = JsonConvert.DeserializeObject<T>(json);
-                return obj;
+                return JsonConvert.DeserializeObject<T>(json);
             }
             catch
             {

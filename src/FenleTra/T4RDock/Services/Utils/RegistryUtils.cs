@@ -52,10 +52,8 @@ namespace FenleTra.T4RDock.Services.Utils
                                 if(revitVersionRegistryKey != null)
                                 {
 
-                                    RegistryKey appGuidRegsitryKey = RetrieveCreateRegisterKey(
+                                    return RetrieveCreateRegisterKey(
                                     revitVersionRegistryKey, AppGuid, createIfNotExist, ref errorMessage);
-
-                                    return appGuidRegsitryKey;
                                 
                                 }
                             }

@@ -13,13 +13,12 @@ namespace FenleTra.T4RDock.Services.Installation.GenericTools
 
         public List<IGenericToolsProfile> GetGenericToolsData()
         {
-            var rTools = new List<IGenericToolsProfile>()
+            return new List<IGenericToolsProfile>()
             {
                 new GenericToolProfileIxsatoExternalApp2(_revitVersion),
                 new GenericToolProfileValrizoT4RBronzeSilverSuite(_revitVersion),
                 new GenericToolProfilePelvodorIcs(_revitVersion)
             };
-            return rTools;
         }
     }
 }
