@@ -22,11 +22,11 @@ namespace FenleTra.T4RDock.Services.Utils
             return "";
         }
 
-        public static string GetParameterFromPackage(Package currentComponent, string parameterName)
+        public static string GetParameterFromPackage(Package currentPackage, string parameterName)
         {
             try
             {
-                var packageParam = ((List<Parameter>)currentComponent.Parameters).Find(x => x.Key == parameterName);
+                var packageParam = ((List<Parameter>)currentPackage.Parameters).Find(x => x.Key == parameterName);
 
                 if (packageParam != null)
                 {
