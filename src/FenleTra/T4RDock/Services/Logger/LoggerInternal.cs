@@ -87,10 +87,10 @@ namespace FenleTra.T4RDock.Services.Logger
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static string ReadCallStack(int no = 1)
         {
-            string returnz = string.Empty;
+            string callStack = string.Empty;
             try
             {
-                if (no == 0) return returnz;
+                if (no == 0) return callStack;
 
                 StackTrace t = new StackTrace();
                 no = no + 1;
@@ -98,9 +98,9 @@ namespace FenleTra.T4RDock.Services.Logger
                 {
                     StackFrame frame = t.GetFrame(i);
 
-                    returnz += i == no ? string.Format("{0}()", frame.GetMethod().Name) : string.Format(" --> {0}()", frame.GetMethod().Name);
+                    callStack += i == no ? string.Format("{0}()", frame.GetMethod().Name) : string.Format(" --> {0}()", frame.GetMethod().Name);
                 }
-                return returnz;
+                return callStack;
             }
             catch
             {
