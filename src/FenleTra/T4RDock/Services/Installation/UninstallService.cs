@@ -211,8 +211,8 @@ namespace FenleTra.T4RDock.Services.Installation
                         {
                             try
                             {
-                                var rDocument = new DirectoryInfo(subFolder);
-                                if (rDocument != null && rDocument.Name != productVersion && Directory.Exists(subFolder))
+                                var rDirectory = new DirectoryInfo(subFolder);
+                                if (rDirectory != null && rDirectory.Name != productVersion && Directory.Exists(subFolder))
                                 {
                                     Directory.Delete(subFolder, true);
                                 }
