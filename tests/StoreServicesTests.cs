@@ -181,14 +181,21 @@ namespace FenleTra.T4RDock.Tests
             {
                 while (true)
                 {
-                    using (var client = proxy.AcceptTcpClient())
+                    var client = proxy.AcceptTcpClient();
+                    Task.Run(() =>
                     {
-                        var reader = new StreamReader(client.GetStream());
-                        requested.Add(reader.ReadLine());
-                        while (reader.ReadLine() != "") { }
-                        var answer = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 0\r\nConnection: close\r\n\r\n");
-                        client.GetStream().Write(answer, 0, answer.Length);
-                    }
+                        using (client)
+                        {
+                            var reader = new StreamReader(client.GetStream());
+                            for (var line = reader.ReadLine(); line != null; line = reader.ReadLine())
+                            {
+                                requested.Add(line);
+                                while (!string.IsNullOrEmpty(reader.ReadLine())) { }
+                                var answer = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 0\r\n\r\n");
+                                client.GetStream().Write(answer, 0, answer.Length);
+                            }
+                        }
+                    });
                 }
             });
             var (defaultProxy, sourceUrl) = (WebRequest.DefaultWebProxy, AppStoreSourceProvider.SourceUrl);
